@@ -211,15 +211,15 @@ public class ChessMap3D : Engine
             ChessOnlineManager.instance.moveTo = lastSquareTo;
             Debug.Log("p1:"+Constants.isPlayer1Castle+"-"+Constants.isPlayer2Castle);
             
-            // Castling is detected after the engine moved the king. An empty corner shows which
-            // rook left: h1 is tested before a1, so the h-side rook is moved when both corners are
-            // empty. The flag is cleared first, so the rook moves only once.
+            // Castling is detected after the engine moved the king. The king's target shows which
+            // rook left: g1 or g8 for the h-side rook, else the a-side corner is empty. The flag is
+            // cleared first, so the rook moves only once.
             if (Constants.isPlayer1Castle == true)
             {
                 Debug.Log("P1 castle");
                 Constants.isPlayer1Castle = false;
                        
-                       if (GetPieceAt((Squares)63) == Piece.EMPTY) {
+                       if (lastSquareTo == (int)Squares.g1) {
                             GameObject objP61 = squaresObj[(int)Squares.h1].GetChild(0).gameObject;
                             iTween.MoveTo(objP61, iTween.Hash("x", squaresObj[(int)Squares.f1].position.x, "y", squaresObj[(int)Squares.f1].position.y, "z", squaresObj[(int)Squares.f1].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
                 
@@ -234,7 +234,7 @@ public class ChessMap3D : Engine
             {
                 Debug.Log("P2 castle");
                 Constants.isPlayer2Castle = false;
-                        if (GetPieceAt((Squares)7) == Piece.EMPTY)
+                        if (lastSquareTo == (int)Squares.g8)
                         {
                             GameObject obj5 = squaresObj[(int)Squares.h8].GetChild(0).gameObject;
                             iTween.MoveTo(obj5, iTween.Hash("x", squaresObj[(int)Squares.f8].position.x, "y", squaresObj[(int)Squares.f8].position.y, "z", squaresObj[(int)Squares.f8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
@@ -259,7 +259,7 @@ public class ChessMap3D : Engine
                 {
                     Debug.Log("p1 castle");
                     Constants.isPlayer1Castle = false;
-                            if (GetPieceAt((Squares)63) == Piece.EMPTY){
+                            if (lastSquareTo == (int)Squares.g1){
                                 GameObject obj1 = squaresObj[(int)Squares.h1].GetChild(0).gameObject;
                                 iTween.MoveTo(obj1, iTween.Hash("x", squaresObj[(int)Squares.f1].position.x, "y", squaresObj[(int)Squares.f1].position.y, "z", squaresObj[(int)Squares.f1].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
                                 obj1.transform.SetParent(squaresObj[(int)Squares.f1]);
@@ -276,7 +276,7 @@ public class ChessMap3D : Engine
                 if (Constants.isPlayer1Castle == true)
                 {
                     Constants.isPlayer1Castle = false;
-                            if (GetPieceAt((Squares)7) == Piece.EMPTY)
+                            if (lastSquareTo == (int)Squares.g8)
                             {
                                 Debug.Log("p1 castle");
                                 GameObject obj3 = squaresObj[(int)Squares.h8].GetChild(0).gameObject;
@@ -297,7 +297,7 @@ public class ChessMap3D : Engine
             if(GameStage.gMode == GameStage.GMode.TwoPlayer){
                 if(Constants.isPlayer2Castle == true){
                     Constants.isPlayer2Castle = false;
-                            if (GetPieceAt((Squares)7) == Piece.EMPTY)
+                            if (lastSquareTo == (int)Squares.g8)
                             {
                                 
                                 Debug.Log("p2 castle");
@@ -562,7 +562,7 @@ public class ChessMap3D : Engine
 		if(Constants.isPlayAsWhite){
             if (Constants.isPlayer2Castle == true)
             {
-                if (GetPieceAt((Squares)7) == Piece.EMPTY)
+                if (LastSquareTo == Squares.g8)
                 {
                     GameObject obj7 = squaresObj[(int)Squares.h8].GetChild(0).gameObject;
                     iTween.MoveTo(obj7, iTween.Hash("x", squaresObj[(int)Squares.f8].position.x, "y", squaresObj[(int)Squares.f8].position.y, "z", squaresObj[(int)Squares.f8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
@@ -578,7 +578,7 @@ public class ChessMap3D : Engine
             
         }else{
             if(Constants.isPlayer2Castle == true){
-                if (GetPieceAt((Squares)63) == Piece.EMPTY){
+                if (LastSquareTo == Squares.g1){
                     GameObject objP61 = squaresObj[(int)Squares.h1].GetChild(0).gameObject;
                     iTween.MoveTo(objP61, iTween.Hash("x", squaresObj[(int)Squares.f1].position.x, "y", squaresObj[(int)Squares.f1].position.y, "z", squaresObj[(int)Squares.f1].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
         
@@ -632,10 +632,10 @@ public class ChessMap3D : Engine
 	/// </summary>
 	public override void OnComputerPlayed(int from, int to)
 	{
-        // Indices 56 to 63 are the 1st-rank squares. A queen, rook, knight or bishop found there
-        // on arrival is treated as a promotion. The whole board is rebuilt after 0.3 s, once the
+        // Indices 0 to 7 and 56 to 63 are the 8th-rank and 1st-rank squares. A queen, rook,
+        // knight or bishop found there on arrival is treated as a promotion. The whole board is rebuilt after 0.3 s, once the
         // move animation (0.2 s) has finished.
-        if(to == 56 || to == 57 || to == 58 || to == 59 || to == 60 
+        if(to <= 7 || to == 56 || to == 57 || to == 58 || to == 59 || to == 60 
         || to == 61 || to == 62 || to == 63){
             Debug.Log("computer play to:" + to);
             Debug.Log("computer play to:" + from);

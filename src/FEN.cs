@@ -176,6 +176,7 @@ public static class FEN
                     fen += '/';
                 }
             }
+            if (empty > 0) fen += empty;
             // Indexed by SideToPlay, so Black must be 0 and White 1.
             char[] side = { 'b', 'w' };
             fen += " " + side[board.SideToPlay] + " ";

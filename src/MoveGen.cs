@@ -99,7 +99,7 @@ public static class MoveGen
         {
             // Kingside castling needs the right to be held, F1 and G1 to be empty, and none of E1,
             // F1 and G1 to be attacked by black. Leaving out E1 would allow castling out of check.
-            if (((board.CastlePermission & (int)CastlePermissions.WKINGSIDE) != 0) && ((Squares.F1Mask | Squares.G1Mask) & AllOcupancyBitboard) == 0 && !board.IsAttacked(Squares.E1Mask | Squares.F1Mask | Squares.G1Mask, (int)Side.BLACK))
+            if (((board.CastlePermission & (int)CastlePermissions.WKINGSIDE) != 0) && ((SquareMasks.F1Mask | SquareMasks.G1Mask) & AllOcupancyBitboard) == 0 && !board.IsAttacked(SquareMasks.E1Mask | SquareMasks.F1Mask | SquareMasks.G1Mask, (int)Side.BLACK))
             {
                 // The castling move carries no captured piece. The CASTLING flag tells move making
                 // to move the rook as well.
@@ -109,7 +109,7 @@ public static class MoveGen
             }
             // On the queenside B1 must be empty but is not part of the attack test, because only
             // the squares the king stands on or crosses (E1, D1 and C1) are checked.
-            if (((board.CastlePermission & (int)CastlePermissions.WQUEENSIDE) != 0) && ((Squares.D1Mask | Squares.C1Mask | Squares.B1Mask) & AllOcupancyBitboard) == 0 && !board.IsAttacked(Squares.E1Mask | Squares.D1Mask | Squares.C1Mask, (int)Side.BLACK))
+            if (((board.CastlePermission & (int)CastlePermissions.WQUEENSIDE) != 0) && ((SquareMasks.D1Mask | SquareMasks.C1Mask | SquareMasks.B1Mask) & AllOcupancyBitboard) == 0 && !board.IsAttacked(SquareMasks.E1Mask | SquareMasks.D1Mask | SquareMasks.C1Mask, (int)Side.BLACK))
             {
                 moves[MoveCount].move = (int)Squares.e1 | (int)Squares.c1 << 6 | (int)Pieces.WKing << 12 | (int)MoveFlag.CASTLING;
                 moves[MoveCount].score = 1000;
@@ -301,7 +301,7 @@ public static class MoveGen
                     int to = index - 8;
 
                     //promotions
-                    if (((Ops.Pow2[to]) & Squares.Rank8Mask) != 0)
+                    if (((Ops.Pow2[to]) & SquareMasks.Rank8Mask) != 0)
                     {
 
                         moves[MoveCount].move = index | to << 6 | ((int)Pieces.WPawn << 12) | ((int)MoveFlag.WKNIGHT_PROMO);
@@ -347,7 +347,7 @@ public static class MoveGen
                 }
 
                 //Long pawn move
-                ulong rank3 = Squares.Rank3Mask;
+                ulong rank3 = SquareMasks.Rank3Mask;
                 // The double push reuses the filtered single-push bit, so it is only possible when
                 // the square in front is empty. Masking with rank 3 leaves only pawns that started
                 // on rank 2. An empty moveSet gives an empty longMoveSet.
@@ -367,7 +367,7 @@ public static class MoveGen
                 }
 
                 //Capture
-                ulong capture = ((from_bit >> 7) & Squares.FileAMask) | ((((from_bit) >> 9) & Squares.FileHMask));
+                ulong capture = ((from_bit >> 7) & SquareMasks.FileAMask) | ((((from_bit) >> 9) & SquareMasks.FileHMask));
 
                 // En passant is tested against the diagonal set before that set is narrowed to
                 // enemy pieces, because the en passant square itself is empty.
@@ -402,7 +402,7 @@ public static class MoveGen
 
                     // A capture onto rank 8 produces four capture-promotions, each carrying the
                     // captured piece and its own promotion flag.
-                    if ((Ops.Pow2[to] & Squares.Rank8Mask) != 0)
+                    if ((Ops.Pow2[to] & SquareMasks.Rank8Mask) != 0)
                     {
                         moves[MoveCount].move = (index | to << 6 | ((int)Pieces.WPawn << 12) | ((captured) << 16) | ((int)MoveFlag.WKNIGHT_PROMO));
                         moves[MoveCount].score = MvvLva.Table[pieces[to]][pieces[index]] + 1000000;
@@ -480,7 +480,7 @@ public static class MoveGen
         {
             // Black castling mirrors white on rank 8: the right must be held, F8 and G8 must be
             // empty, and E8, F8 and G8 must not be attacked by white.
-            if (((board.CastlePermission & (int)CastlePermissions.BKINGSIDE) != 0) && ((Squares.F8Mask | Squares.G8Mask) & AllOcupancyBitboard) == 0 && !board.IsAttacked(Squares.E8Mask | Squares.F8Mask | Squares.G8Mask, (int)Side.WHITE))
+            if (((board.CastlePermission & (int)CastlePermissions.BKINGSIDE) != 0) && ((SquareMasks.F8Mask | SquareMasks.G8Mask) & AllOcupancyBitboard) == 0 && !board.IsAttacked(SquareMasks.E8Mask | SquareMasks.F8Mask | SquareMasks.G8Mask, (int)Side.WHITE))
             {
                 moves[MoveCount].move = (int)Squares.e8 | (int)Squares.g8 << 6 | (int)Pieces.BKing << 12 | (int)MoveFlag.CASTLING;
                 moves[MoveCount].score = 1000;
@@ -488,7 +488,7 @@ public static class MoveGen
             }
             // B8 must be empty but, as on the white side, only E8, D8 and C8 are tested for
             // attacks.
-            if (((board.CastlePermission & (int)CastlePermissions.BQUEENSIDE) != 0) && ((Squares.D8Mask | Squares.C8Mask | Squares.B8Mask) & AllOcupancyBitboard) == 0 && !board.IsAttacked(Squares.E8Mask | Squares.D8Mask | Squares.C8Mask, (int)Side.WHITE))
+            if (((board.CastlePermission & (int)CastlePermissions.BQUEENSIDE) != 0) && ((SquareMasks.D8Mask | SquareMasks.C8Mask | SquareMasks.B8Mask) & AllOcupancyBitboard) == 0 && !board.IsAttacked(SquareMasks.E8Mask | SquareMasks.D8Mask | SquareMasks.C8Mask, (int)Side.WHITE))
             {
                 moves[MoveCount].move = (int)Squares.e8 | (int)Squares.c8 << 6 | (int)Pieces.BKing << 12 | (int)MoveFlag.CASTLING;
                 moves[MoveCount].score = 1000;
@@ -660,7 +660,7 @@ public static class MoveGen
                     int to = index + 8;
 
                     //promotions
-                    if (((Ops.Pow2[to]) & Squares.Rank1Mask) != 0)
+                    if (((Ops.Pow2[to]) & SquareMasks.Rank1Mask) != 0)
                     {
                         moves[MoveCount].move = (index | to << 6
                                                  | ((int)Pieces.BPawn << 12 | ((int)MoveFlag.BKNIGHT_PROMO)));
@@ -702,7 +702,7 @@ public static class MoveGen
                 }
 
                 //Long pawn move
-                ulong rank6 = Squares.Rank6Mask;
+                ulong rank6 = SquareMasks.Rank6Mask;
                 // Rank 6 is where a black pawn stands after one step from rank 7, so only pawns on
                 // their starting rank can make a double push.
                 ulong longMoveSet = (((moveSet) & rank6) << 8);
@@ -717,7 +717,7 @@ public static class MoveGen
                 }
 
                 //Capture
-                ulong capture = ((((from_bit) << 7) & Squares.FileHMask) | (((from_bit) << 9) & Squares.FileAMask));
+                ulong capture = ((((from_bit) << 7) & SquareMasks.FileHMask) | (((from_bit) << 9) & SquareMasks.FileAMask));
 
                 if (board.EnPassantSq != Squares.None)
                 {
@@ -744,7 +744,7 @@ public static class MoveGen
                     capture ^= Ops.Pow2[to];
 
                     //promotions
-                    if (((Ops.Pow2[to]) & Squares.Rank1Mask) != 0)
+                    if (((Ops.Pow2[to]) & SquareMasks.Rank1Mask) != 0)
                     {
                         moves[MoveCount].move = (index | to << 6 | ((int)Pieces.BPawn << 12) | ((pieces[to]) << 16) | ((int)MoveFlag.BKNIGHT_PROMO));
                         moves[MoveCount].score = MvvLva.Table[pieces[to]][pieces[index]] + 1000000;
@@ -949,7 +949,7 @@ public static class MoveGen
                     int to = index - 8;
 
                     //promotions
-                    if (((Ops.Pow2[to]) & Squares.Rank8Mask) != 0)
+                    if (((Ops.Pow2[to]) & SquareMasks.Rank8Mask) != 0)
                     {
                         moves[MoveCount].move = index | to << 6 | ((int)Pieces.WPawn << 12) | ((int)MoveFlag.WKNIGHT_PROMO);
                         // Promotions in this routine get a score of 0, so they sort below the
@@ -972,7 +972,7 @@ public static class MoveGen
                 }
 
                 //Capture
-                ulong capture = ((from_bit >> 7) & Squares.FileAMask) | ((((from_bit) >> 9) & Squares.FileHMask));
+                ulong capture = ((from_bit >> 7) & SquareMasks.FileAMask) | ((((from_bit) >> 9) & SquareMasks.FileHMask));
 
                 if (board.EnPassantSq != Squares.None)
                 {
@@ -1003,7 +1003,7 @@ public static class MoveGen
                     //promotions
                     int captured = pieces[to];
 
-                    if ((Ops.Pow2[to] & Squares.Rank8Mask) != 0)
+                    if ((Ops.Pow2[to] & SquareMasks.Rank8Mask) != 0)
                     {
                         moves[MoveCount].move = (index | to << 6 | ((int)Pieces.WPawn << 12) | (captured << 16) | ((int)MoveFlag.WKNIGHT_PROMO));
                         moves[MoveCount].score = 0;
@@ -1176,7 +1176,7 @@ public static class MoveGen
                     int to = index + 8;
 
                     //promotions
-                    if (((Ops.Pow2[to]) & Squares.Rank1Mask) != 0)
+                    if (((Ops.Pow2[to]) & SquareMasks.Rank1Mask) != 0)
                     {
                         moves[MoveCount].move = (index | to << 6 | ((int)Pieces.BPawn << 12 | ((int)MoveFlag.BKNIGHT_PROMO)));
                         moves[MoveCount].score = 0;
@@ -1197,7 +1197,7 @@ public static class MoveGen
                 }
 
                 //Capture
-                ulong capture = ((((from_bit) << 7) & Squares.FileHMask) | (((from_bit) << 9) & Squares.FileAMask));
+                ulong capture = ((((from_bit) << 7) & SquareMasks.FileHMask) | (((from_bit) << 9) & SquareMasks.FileAMask));
 
                 if (board.EnPassantSq != Squares.None)
                 {
@@ -1228,7 +1228,7 @@ public static class MoveGen
 
                     // Black capture-promotions here receive the capture score, while non-capturing
                     // promotions above receive 0.
-                    if ((Ops.Pow2[to] & Squares.Rank1Mask) != 0)
+                    if ((Ops.Pow2[to] & SquareMasks.Rank1Mask) != 0)
                     {
                         moves[MoveCount].move = (index | to << 6 | ((int)Pieces.BPawn << 12) | (captured << 16) | ((int)MoveFlag.BKNIGHT_PROMO));
                         moves[MoveCount].score = MvvLva.Table[captured][pieces[index]] + 1000000;

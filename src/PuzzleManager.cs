@@ -1,0 +1,77 @@
+using UnityEngine;
+
+/// <summary>
+/// Runs a puzzle in _GamePuzzles: white (the player) must mate within GameStage.maxMove moves
+/// against the computer's defence. It counts the player's moves in moveCounter (ChessMap3D's undo
+/// counts them back) and, after each move, tells the result. A solved puzzle is stored in
+/// PlayerPrefs under its FEN with value 1, which the puzzle list reads.
+/// </summary>
+public class PuzzleManager : MonoBehaviour
+{
+    public static PuzzleManager instance;
+    [HideInInspector]
+    public bool isPlayer1 = true, isPlayer2;
+    [HideInInspector]
+    public int moveCounter;
+    public GameObject winPanel, losePanel, stalePanel, promoPanel;
+    string judgedFen;
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    void Start()
+    {
+        GameStage.gStage = GameStage.GStage.GamePlay;
+        Constants.isPause = false;
+        Constants.isPlayAsWhite = true;
+        ShowMovesLeft();
+    }
+
+    /// <summary>
+    /// Called by the board when the player's move is made.
+    /// </summary>
+    public void OnPlayerMoved()
+    {
+        moveCounter++;
+        ShowMovesLeft();
+    }
+
+    void ShowMovesLeft()
+    {
+        GameObject.Find("LbPuzzlesStatus").GetComponent<UILabel>().text = "White to move, mate in " + (GameStage.maxMove - moveCounter).ToString() + " move";
+    }
+
+    void Update()
+    {
+        string fen = ChessMap3D.instance.GetFen();
+        if (fen == judgedFen)
+        {
+            return;
+        }
+        judgedFen = fen;
+        if (ChessMap3D.instance.IsCheckMate())
+        {
+            OnShowMessageOnScreen(winPanel, 0.2f, 1f);
+            PlayerPrefs.SetInt(GameStage.StartingFen, 1);
+            GameStage.gStage = GameStage.GStage.GameOver;
+        }
+        else if (ChessMap3D.instance.IsStaleMate())
+        {
+            OnShowMessageOnScreen(stalePanel, 0.2f, 1f);
+            GameStage.gStage = GameStage.GStage.GameOver;
+        }
+        else if (ChessMap3D.instance.SideToPlay() == (int)Side.WHITE && moveCounter >= GameStage.maxMove)
+        {
+            // The computer has answered the last move the puzzle allows.
+            OnShowMessageOnScreen(losePanel, 0.2f, 1f);
+            GameStage.gStage = GameStage.GStage.GameOver;
+        }
+    }
+
+    public void OnShowMessageOnScreen(GameObject panel, float seconds, float alpha)
+    {
+        TweenAlpha.Begin(panel, seconds, alpha);
+    }
+}

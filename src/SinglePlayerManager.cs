@@ -1,0 +1,77 @@
+using UnityEngine;
+
+/// <summary>
+/// Runs a game against the computer in the Constants.P1Scene scene. ChessMap3D hands the turn
+/// over through isPlayer1 (the player) and isPlayer2 (the computer); this opens the game and, after
+/// each move, tells mate and stalemate and shows the result.
+/// </summary>
+public class SinglePlayerManager : MonoBehaviour
+{
+    public static SinglePlayerManager instance;
+    [HideInInspector]
+    public bool isPlayer1, isPlayer2;
+    public GameObject winPanel, losePanel, stalePanel, promoPanel;
+    /// <summary>
+    /// The position last judged, so each position is judged once.
+    /// </summary>
+    string judgedFen;
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    /// <summary>
+    /// White moves first: the player, or the computer when the player plays black. The computer's
+    /// opening move does not pass through OnTurnSwitched.
+    /// </summary>
+    void Start()
+    {
+        GameStage.gStage = GameStage.GStage.GamePlay;
+        Constants.isPause = false;
+        isPlayer1 = Constants.isPlayAsWhite;
+        isPlayer2 = !isPlayer1;
+        if (!Constants.isPlayAsWhite)
+        {
+            ChessMap3D.instance.ComputerPlay(ChessMap3D.instance.computerThinkingTime);
+        }
+    }
+
+    void Update()
+    {
+        string fen = ChessMap3D.instance.GetFen();
+        if (fen == judgedFen)
+        {
+            return;
+        }
+        judgedFen = fen;
+        bool playerToMove = ChessMap3D.instance.SideToPlay() == (Constants.isPlayAsWhite ? 1 : 0);
+        if (ChessMap3D.instance.IsCheckMate())
+        {
+            OnShowMessageOnScreen(playerToMove ? losePanel : winPanel, 0.2f, 1f);
+            if (playerToMove)
+            {
+                GameController.instance.SaveLose();
+            }
+            else
+            {
+                GameController.instance.SaveWin();
+            }
+            GameStage.gStage = GameStage.GStage.GameOver;
+        }
+        else if (ChessMap3D.instance.IsStaleMate())
+        {
+            OnShowMessageOnScreen(stalePanel, 0.2f, 1f);
+            GameController.instance.SaveDraw();
+            GameStage.gStage = GameStage.GStage.GameOver;
+        }
+    }
+
+    /// <summary>
+    /// Fades a panel to alpha over seconds: 1 shows it, 0 hides it.
+    /// </summary>
+    public void OnShowMessageOnScreen(GameObject panel, float seconds, float alpha)
+    {
+        TweenAlpha.Begin(panel, seconds, alpha);
+    }
+}
