@@ -124,7 +124,7 @@ public static class Host
             text.Append("table 1: " + Table(board.p1TablePiece) + "\ntable 2: " + Table(board.p2TablePiece) + "\n");
         }
         Line(text, "panels", Object.FindObjectsOfType<UIWidget>()
-            .Where(w => w.GetType() == typeof(UIWidget) && w.name.EndsWith("Panel") && w.alpha > 0 && w.transform.localScale.x > 0)
+            .Where(w => w.GetType() == typeof(UIWidget) && w.name.Contains("Panel") && w.alpha > 0 && w.transform.localScale.x > 0)
             .Select(w => w.name));
         Line(text, "labels", Object.FindObjectsOfType<UILabel>()
             .Where(l => l.transform.parent == null || l.transform.parent.GetComponent<ScrollItem>() == null)

@@ -53,7 +53,20 @@ namespace Tests
         /// </summary>
         public static string Run(params string[] lines)
         {
-            return lines.Select(Host.Run).Last();
+            string screen = null;
+            foreach (string line in lines)
+            {
+                screen = Host.Run(line);
+            }
+            return screen;
+        }
+
+        /// <summary>
+        /// The board's rows of a screen.
+        /// </summary>
+        public static string Board(string screen)
+        {
+            return string.Join("\n", screen.Split('\n').Where(l => l.StartsWith("  ")));
         }
     }
 }
