@@ -9,19 +9,16 @@ using AppWarp;
 /// seconds. Mate, running out of time or the other user leaving ends the game and settles the bet
 /// in PlayerPrefs "PlayerBank": a win adds it, a loss takes it.
 /// </summary>
-public class ChessOnlineManager : MonoBehaviour
+public class ChessOnlineManager : GameModeManager
 {
     public static ChessOnlineManager instance;
-    [HideInInspector]
-    public bool isPlayer1, isPlayer2;
     /// <summary>
     /// The squares of the local player's last move, filled by ChessMap3D.UpdatePlayerPiece.
     /// </summary>
     [HideInInspector]
     public int moveFrom, moveTo;
-    public GameObject winPanel, losePanel, stalePanel, promoPanel;
+    public GameObject winPanel, losePanel;
     public UILabel lbTimer;
-    string judgedFen;
     float timeLeft;
     bool over;
 
@@ -30,11 +27,10 @@ public class ChessOnlineManager : MonoBehaviour
         instance = this;
     }
 
-    void Start()
+    protected override void Start()
     {
-        GameStage.gStage = GameStage.GStage.GamePlay;
+        base.Start();
         GameStage.whoTurn = 1;
-        Constants.isPause = false;
         isPlayer1 = GameStage.masterRoom;
         isPlayer2 = !isPlayer1;
         LoadingIndicator.instance.HideLoading();
@@ -82,10 +78,8 @@ public class ChessOnlineManager : MonoBehaviour
 
     void Update()
     {
-        string fen = ChessMap3D.instance.GetFen();
-        if (fen != judgedFen)
+        if (IsNewPosition())
         {
-            judgedFen = fen;
             timeLeft = Constants.timerPlayer;
             if (ChessMap3D.instance.IsCheckMate())
             {
@@ -136,10 +130,5 @@ public class ChessOnlineManager : MonoBehaviour
         }
         GameStage.isStarted = false;
         GameStage.gStage = GameStage.GStage.GameOver;
-    }
-
-    public void OnShowMessageOnScreen(GameObject panel, float seconds, float alpha)
-    {
-        TweenAlpha.Begin(panel, seconds, alpha);
     }
 }

@@ -6,14 +6,11 @@ using UnityEngine;
 /// Constants.timerPlayer seconds, started again after each move; when they run out the other player
 /// wins. Mate shows the winner's panel, stalemate stalePanel.
 /// </summary>
-public class MultiPlayerManager : MonoBehaviour
+public class MultiPlayerManager : GameModeManager
 {
     public static MultiPlayerManager instance;
-    [HideInInspector]
-    public bool isPlayer1 = true, isPlayer2;
-    public GameObject winPanel1, winPanel2, stalePanel, promoPanel;
+    public GameObject winPanel1, winPanel2;
     public UILabel lbPlayer1, lbPlayer2, lbTimer;
-    string judgedFen;
     float timeLeft;
     bool over;
 
@@ -22,21 +19,19 @@ public class MultiPlayerManager : MonoBehaviour
         instance = this;
     }
 
-    void Start()
+    protected override void Start()
     {
-        GameStage.gStage = GameStage.GStage.GamePlay;
-        Constants.isPause = false;
+        base.Start();
         Constants.isPlayAsWhite = true;
+        isPlayer1 = true;
         lbPlayer1.text = Constants.player1Name;
         lbPlayer2.text = Constants.player2Name;
     }
 
     void Update()
     {
-        string fen = ChessMap3D.instance.GetFen();
-        if (fen != judgedFen)
+        if (IsNewPosition())
         {
-            judgedFen = fen;
             timeLeft = Constants.timerPlayer;
             over = false;
             if (ChessMap3D.instance.IsCheckMate())
@@ -67,10 +62,5 @@ public class MultiPlayerManager : MonoBehaviour
         over = true;
         OnShowMessageOnScreen(panel, 0.2f, 1f);
         GameStage.gStage = GameStage.GStage.GameOver;
-    }
-
-    public void OnShowMessageOnScreen(GameObject panel, float seconds, float alpha)
-    {
-        TweenAlpha.Begin(panel, seconds, alpha);
     }
 }

@@ -6,26 +6,23 @@ using UnityEngine;
 /// counts them back) and, after each move, tells the result. A solved puzzle is stored in
 /// PlayerPrefs under its FEN with value 1, which the puzzle list reads.
 /// </summary>
-public class PuzzleManager : MonoBehaviour
+public class PuzzleManager : GameModeManager
 {
     public static PuzzleManager instance;
     [HideInInspector]
-    public bool isPlayer1 = true, isPlayer2;
-    [HideInInspector]
     public int moveCounter;
-    public GameObject winPanel, losePanel, stalePanel, promoPanel;
-    string judgedFen;
+    public GameObject winPanel, losePanel;
 
     void Awake()
     {
         instance = this;
     }
 
-    void Start()
+    protected override void Start()
     {
-        GameStage.gStage = GameStage.GStage.GamePlay;
-        Constants.isPause = false;
+        base.Start();
         Constants.isPlayAsWhite = true;
+        isPlayer1 = true;
         ShowMovesLeft();
     }
 
@@ -45,12 +42,10 @@ public class PuzzleManager : MonoBehaviour
 
     void Update()
     {
-        string fen = ChessMap3D.instance.GetFen();
-        if (fen == judgedFen)
+        if (!IsNewPosition())
         {
             return;
         }
-        judgedFen = fen;
         if (ChessMap3D.instance.IsCheckMate())
         {
             OnShowMessageOnScreen(winPanel, 0.2f, 1f);
@@ -68,10 +63,5 @@ public class PuzzleManager : MonoBehaviour
             OnShowMessageOnScreen(losePanel, 0.2f, 1f);
             GameStage.gStage = GameStage.GStage.GameOver;
         }
-    }
-
-    public void OnShowMessageOnScreen(GameObject panel, float seconds, float alpha)
-    {
-        TweenAlpha.Begin(panel, seconds, alpha);
     }
 }

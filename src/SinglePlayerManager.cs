@@ -5,16 +5,10 @@ using UnityEngine;
 /// over through isPlayer1 (the player) and isPlayer2 (the computer); this opens the game and, after
 /// each move, tells mate and stalemate and shows the result.
 /// </summary>
-public class SinglePlayerManager : MonoBehaviour
+public class SinglePlayerManager : GameModeManager
 {
     public static SinglePlayerManager instance;
-    [HideInInspector]
-    public bool isPlayer1, isPlayer2;
-    public GameObject winPanel, losePanel, stalePanel, promoPanel;
-    /// <summary>
-    /// The position last judged, so each position is judged once.
-    /// </summary>
-    string judgedFen;
+    public GameObject winPanel, losePanel;
 
     void Awake()
     {
@@ -25,10 +19,9 @@ public class SinglePlayerManager : MonoBehaviour
     /// White moves first: the player, or the computer when the player plays black. The computer's
     /// opening move does not pass through OnTurnSwitched.
     /// </summary>
-    void Start()
+    protected override void Start()
     {
-        GameStage.gStage = GameStage.GStage.GamePlay;
-        Constants.isPause = false;
+        base.Start();
         isPlayer1 = Constants.isPlayAsWhite;
         isPlayer2 = !isPlayer1;
         if (!Constants.isPlayAsWhite)
@@ -39,12 +32,10 @@ public class SinglePlayerManager : MonoBehaviour
 
     void Update()
     {
-        string fen = ChessMap3D.instance.GetFen();
-        if (fen == judgedFen)
+        if (!IsNewPosition())
         {
             return;
         }
-        judgedFen = fen;
         bool playerToMove = ChessMap3D.instance.SideToPlay() == (Constants.isPlayAsWhite ? 1 : 0);
         if (ChessMap3D.instance.IsCheckMate())
         {
@@ -65,13 +56,5 @@ public class SinglePlayerManager : MonoBehaviour
             GameController.instance.SaveDraw();
             GameStage.gStage = GameStage.GStage.GameOver;
         }
-    }
-
-    /// <summary>
-    /// Fades a panel to alpha over seconds: 1 shows it, 0 hides it.
-    /// </summary>
-    public void OnShowMessageOnScreen(GameObject panel, float seconds, float alpha)
-    {
-        TweenAlpha.Begin(panel, seconds, alpha);
     }
 }
