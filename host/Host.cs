@@ -122,6 +122,9 @@ public static class Host
             }
             text.Append("    a b c d e f g h\n");
             text.Append("table 1: " + Table(board.p1TablePiece) + "\ntable 2: " + Table(board.p2TablePiece) + "\n");
+            Line(text, "markers", new[] { "HF from", "HT to", "HR check", "CE lifted" }
+                .Select(m => m.Split(' ')).Select(m => (name: m[1], square: Square(board, GameObject.Find(m[0]))))
+                .Where(m => m.square != null).Select(m => m.name + " " + m.square));
         }
         Line(text, "panels", Object.FindObjectsOfType<UIWidget>()
             .Where(w => w.GetType() == typeof(UIWidget) && w.name.Contains("Panel") && w.alpha > 0 && w.transform.localScale.x > 0)
@@ -154,6 +157,17 @@ public static class Host
         Line(text, "error", EngineLoop.Errors.Skip(errors).Select(e => e.GetType().Name + ": " + e.Message));
         errors = EngineLoop.Errors.Count;
         return text.ToString();
+    }
+
+    /// <summary>
+    /// The square a marker stands over, or null while it is parked off the board.
+    /// </summary>
+    static string Square(ChessMap3D board, GameObject marker)
+    {
+        if (marker == null) return null;
+        Vector3 at = marker.transform.position;
+        int index = Array.FindIndex(board.squaresObj, s => s.position.x == at.x && s.position.z == at.z);
+        return index < 0 ? null : ((Squares)index).ToString();
     }
 
     static string Table(GameObject[] slots)
