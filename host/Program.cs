@@ -21,7 +21,14 @@ public static class Program
                 continue;
             }
             Console.WriteLine("> " + line);
-            Console.Write(Host.Run(line));
+            try
+            {
+                Console.Write(Host.Run(line));
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("cannot do that here: " + e.Message);
+            }
         }
     }
 }
