@@ -37,10 +37,7 @@ public class PieceMover : MonoBehaviour
             lifted.ReturnPiece();
             return;
         }
-        lifted.tag = "Untagged";
-        manager.clickE.transform.position = new Vector3(80, 110, 80);
-        Constants.isPreparingToMove = false;
-        manager.dragingFrom = -1;
+        lifted.EndLift();
         if (GameStage.gMode == GameStage.GMode.Puzzle)
         {
             PuzzleManager.instance.OnPlayerMoved();
@@ -102,14 +99,22 @@ public class PieceMover : MonoBehaviour
     /// </summary>
     public void ReturnPiece()
     {
-        tag = "Untagged";
-        manager.clickE.transform.position = new Vector3(80, 110, 80);
-        Constants.isPreparingToMove = false;
-        manager.dragingFrom = -1;
+        EndLift();
         if (transform.childCount > 0)
         {
             iTween.MoveTo(transform.GetChild(0).gameObject, iTween.Hash("x", transform.position.x, "y", transform.position.y, "z", transform.position.z, "time", 0.1f));
         }
+    }
+
+    /// <summary>
+    /// Clears the lift: the square's tag, the click effect and the pending move.
+    /// </summary>
+    void EndLift()
+    {
+        tag = "Untagged";
+        manager.clickE.transform.position = new Vector3(80, 110, 80);
+        Constants.isPreparingToMove = false;
+        manager.dragingFrom = -1;
     }
 
     void Lift()
