@@ -596,6 +596,13 @@ public class ChessMap3D : Engine
 
         iTween.MoveTo(squaresObj[(int)LastSquareFrom].GetChild(0).gameObject, iTween.Hash("x", toPos.x, "y", toPos.y, "z", toPos.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
 
+        // A pawn taken en passant stands beside the from square, on the target's file, with a
+        // model the engine no longer holds; it joins the target's captures.
+        int epSquare = (int)LastSquareFrom / 8 * 8 + (int)LastSquareTo % 8;
+        if (epSquare != (int)LastSquareFrom && squaresObj[epSquare].childCount >= 1 && GetPieceAt((Squares)epSquare) == Piece.EMPTY)
+        {
+            squaresObj[epSquare].GetChild(0).SetParent(squaresObj[(int)LastSquareTo]);
+        }
         if (squaresObj[(int)LastSquareTo].childCount >= 1)
         {
             for (int i = 0; i < squaresObj[(int)LastSquareTo].childCount; i++)
@@ -754,10 +761,10 @@ public class ChessMap3D : Engine
 
                 if (squareKillingIndexP1.Count > 0)
                 {
-                    int m_index1 = 0;
+                    int m_index1 = -1;
                     // Every table model tagged with this move is destroyed, newest slot first.
                     // Remove then deletes only the first matching entry from the list. When
-                    // nothing matched, it tries to remove 0.
+                    // nothing matched, it removes nothing.
                     foreach (int index in squareKillingIndexP1)
                     {
                         if (index == movingCounter && counterPieceP1 != 0)
@@ -772,7 +779,7 @@ public class ChessMap3D : Engine
 
                 if (squareKillingIndexP2.Count > 0)
                 {
-                    int m_index2 = 0;
+                    int m_index2 = -1;
                     foreach (int index in squareKillingIndexP2)
                     {
                         if (index == movingCounter && counterPieceP2 != 0)
@@ -812,6 +819,11 @@ public class ChessMap3D : Engine
             }
             UndoMove();
             InitBoard();
+            if (GameStage.gMode == GameStage.GMode.TwoPlayer)
+            {
+                // As after a move, the side to move decides whose table the next capture joins.
+                MultiPlayerManager.instance.isPlayer1 = SideToPlay() == 1;
+            }
             if ((GameStage.gMode == GameStage.GMode.Easy) || (GameStage.gMode == GameStage.GMode.Puzzle))
             {
                 // undoCounter alternates between 1 and 0. The first call schedules the second half
@@ -840,8 +852,9 @@ public class ChessMap3D : Engine
 
         SquareInCheck();
 
-        // Undoing back to the start while playing black hands the first move back to the computer.
-        if (movingCounter == 0 && !Constants.isPlayAsWhite)
+        // Undoing back to the start while playing black hands the first move back to the computer,
+        // once both halves of the paired undo have run.
+        if (movingCounter == 0 && !Constants.isPlayAsWhite && undoCounter == 0)
         {
             OnTurnSwitched();
         }
@@ -908,6 +921,10 @@ public class ChessMap3D : Engine
         }
         RedoMove();
         InitBoard();
+        if (GameStage.gMode == GameStage.GMode.TwoPlayer)
+        {
+            MultiPlayerManager.instance.isPlayer1 = SideToPlay() == 1;
+        }
         SquareInCheck();
 
     }

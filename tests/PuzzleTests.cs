@@ -43,13 +43,17 @@ namespace Tests
         }
 
         [Fact]
-        public void Undo_gives_back_both_moves_and_the_count()
+        public void Undo_gives_back_both_moves_their_captures_and_the_count()
         {
-            string start = Game.Board(PlayPuzzleFour());
-            Assert.Contains("mate in 1 move", Game.Run("tap 48", "tap 8", "wait 0.3"));
+            // Puzzle 1, mate in 1: the queen takes e5 and is taken back.
+            Game.Start();
+            Game.Run("GameController OnBtnPuzzlesPressed");
+            string start = Game.Board(Game.Run("1 OnPlayPuzzlesMap", "wait 1.2"));
+            Assert.Contains("table 1: p\ntable 2: Q\n", Game.Run("tap 31", "tap 28", "wait 0.5"));
             string screen = Game.Run("ChessMap3D Undo", "wait 0.5");
             Assert.Equal(start, Game.Board(screen));
-            Assert.Contains("mate in 2 move", screen);
+            Assert.Contains("table 1: \ntable 2: \n", screen);
+            Assert.Contains("mate in 1 move", screen);
             Assert.Equal(0, PuzzleManager.instance.moveCounter);
         }
     }

@@ -68,6 +68,21 @@ namespace Tests
         {
             Play("8/P6k/8/8/8/8/8/K7 w - - 0 1", false);
             Assert.Contains("  8 Q . . . . . . .\n", Game.Run("wait 0.5"));
+            // Undo before the player's first move: the computer opens again.
+            Assert.Contains("  8 Q . . . . . . .\n", Game.Run("ChessMap3D Undo", "wait 1"));
+        }
+
+        [Fact]
+        public void Computer_en_passant_takes_the_pawn_model_and_undo_gives_it_back()
+        {
+            // After g2-g4, f4xg3 en passant is black's only move.
+            Play("k7/2K5/1P6/8/5p2/5P2/6P1/8 w - - 0 1");
+            string screen = Game.Run("tap 54", "tap 38", "wait 0.5");
+            Assert.Contains("  4 . . . . . . . .\n  3 . . . . . P p .\n", screen);
+            Assert.Contains("table 2: P\n", screen);
+            screen = Game.Run("ChessMap3D Undo", "wait 0.5");
+            Assert.Contains("  4 . . . . . p . .\n  3 . . . . . P . .\n  2 . . . . . . P .\n", screen);
+            Assert.Contains("table 1: \ntable 2: \n", screen);
         }
 
         [Fact]

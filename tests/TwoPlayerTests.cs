@@ -28,6 +28,9 @@ namespace Tests
             screen = Game.Run("ChessMap3D Undo", "wait 0.3");
             Assert.Contains("  2 . P P P P P p P\n  1 . N B Q K B N R\n", screen);
             Assert.Contains("table 1: p\ntable 2: P P\n", screen);
+            // Black to move again: its capture goes to black's table.
+            screen = Game.Run("tap 54", "tap 63", "GameController OnBtnPromoQueenPressed", "wait 0.3");
+            Assert.Contains("table 1: p\ntable 2: P P R\n", screen);
             // A new game: 1. f3 e5 2. g4 Qh4# and player 2 wins.
             Game.Run("GameController OnBtnReplayPressed", "wait 0.3");
             screen = Game.Run("tap 53", "tap 45", "tap 12", "tap 28", "tap 54", "tap 38", "tap 3", "tap 39", "wait 0.5");
