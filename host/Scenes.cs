@@ -32,7 +32,7 @@ public static class Scenes
             Button(button, container);
         }
         Panel("QuitPanel", 0);
-        Shop(0);
+        Shop();
     }
 
     static void OnePlayer()
@@ -82,7 +82,7 @@ public static class Scenes
         appward.AddComponent<appwarp>().enabled = false;
         appward.AddComponent<AssemblyCSharp.Listener>().enabled = false;
         Buttons("BtnPlay", "BtnShop", "BtnBack");
-        Shop(1).transform.localScale = new Vector3(0, 0, 1);
+        Shop();
     }
 
     static void GameSinglePlayer()
@@ -180,17 +180,16 @@ public static class Scenes
     }
 
     /// <summary>
-    /// The coin shop: the menu fades it in, the online lobby scales it in.
+    /// The coin shop, hidden until the Shop button or a refused bet fades it in.
     /// </summary>
-    static GameObject Shop(float alpha)
+    static void Shop()
     {
-        GameObject shop = Panel("ShopPanel", alpha);
+        GameObject shop = Panel("ShopPanel");
         for (int i = 1; i <= 6; i++)
         {
             Button("BtnBuyPack" + i, shop.transform);
         }
         Button("BtnClose", shop.transform);
-        return shop;
     }
 
     static GameObject Obj(string name, Transform parent = null)

@@ -21,6 +21,10 @@ public class ChessOnlineManager : GameModeManager
     public UILabel lbTimer;
     float timeLeft;
     bool over;
+    /// <summary>
+    /// A move that came before the board had started, made on the first Update.
+    /// </summary>
+    string early;
 
     void Awake()
     {
@@ -50,6 +54,11 @@ public class ChessOnlineManager : GameModeManager
     /// </summary>
     public void OnPositionReceived(string message)
     {
+        if (ChessMap3D.instance.squaresObj == null)
+        {
+            early = message;
+            return;
+        }
         int[] m = message.Split(',').Select(int.Parse).ToArray();
         if (over || IsLocalTurn() || !ChessMap3D.instance.squaresObj[m[1]].GetComponent<PieceMover>().MakeMove(m[0]))
         {
@@ -78,6 +87,11 @@ public class ChessOnlineManager : GameModeManager
 
     void Update()
     {
+        if (early != null)
+        {
+            OnPositionReceived(early);
+            early = null;
+        }
         if (IsNewPosition())
         {
             timeLeft = Constants.timerPlayer;

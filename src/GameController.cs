@@ -146,7 +146,8 @@ public class GameController : MonoBehaviour {
 
 	/// <summary>
 	/// Play needs the bet covered by the stored coin bank (default 0). With too few coins the shop
-	/// panel is scaled in instead of starting the network components.
+	/// panel is scaled in and shown, as the Shop button shows it, instead of starting the network
+	/// components.
 	/// </summary>
 	public void OnBtnOnlinePlayPressed (){
 		if (InternetStatus ()) {
@@ -159,6 +160,7 @@ public class GameController : MonoBehaviour {
 			} else {
 				GameObject shop = GameObject.Find ("ShopPanel");
 				StansAssets.Animation.iTween.ScaleTo (shop, StansAssets.Animation.iTween.Hash ("x", 1, "y", 1, "ignoretimescale", true, "easetype", StansAssets.Animation.iTween.EaseType.easeInCubic, "delay", 0, "time", 0.4f));
+				OnBtnShopPressed ();
 			}
 		} else {
 			// Constructing the message is what shows it, so the variable is never read.
@@ -648,7 +650,10 @@ public class GameController : MonoBehaviour {
 				bank = bank - bankLess;
 				PlayerPrefs.SetInt ("PlayerBank", bank);
 				SaveLose ();
+				GameStage.isStarted = false;
 			}
+			// The lobby's games keep the move time OnBtnOnlinePressed set.
+			Constants.timerPlayer = 20;
 			SceneManager.LoadScene ("_Online");
 		}
 	}

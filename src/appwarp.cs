@@ -8,6 +8,15 @@ using AppWarp;
 /// </summary>
 public class appwarp : MonoBehaviour
 {
+    /// <summary>
+    /// Runs when the lobby has loaded, while the component is still disabled: the lobby is idle
+    /// until Play, so the loading panel GameController showed goes.
+    /// </summary>
+    void Awake()
+    {
+        LoadingIndicator.instance.HideLoading();
+    }
+
     void Start()
     {
         DontDestroyOnLoad(gameObject);

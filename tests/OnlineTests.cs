@@ -11,7 +11,8 @@ namespace Tests
         static string Play(string fen)
         {
             Game.Start();
-            Game.Run("GameController OnBtnOnlinePressed");
+            // The idle lobby hides the loading panel.
+            Assert.DoesNotContain("LoadingPanel", Game.Run("GameController OnBtnOnlinePressed", "wait 0.3"));
             GameStage.StartingFen = fen;
             Game.Run("GameController OnBtnOnlinePlayPressed", "wait 0.3");
             Assert.Equal(GameStage.GStage.GameWaitUser, GameStage.gStage);
@@ -57,6 +58,22 @@ namespace Tests
         }
 
         [Fact]
+        public void A_first_move_sent_at_the_start_is_made_and_new_game_charges_once()
+        {
+            Game.Start();
+            Game.Run("GameController OnBtnOnlinePressed", "SecondUser Join 200", "GameController OnBtnOnlinePlayPressed");
+            Assert.Contains("  4 . . . . P . . .\n", Game.Run("SecondUser Move 52,36"));
+            Assert.Empty(EngineLoop.Errors);
+            Game.Run("key Escape", "GameController OnBtnNewGamePressed", "wait 0.3");
+            Assert.Equal(5000 - 180 + 2, PlayerPrefs.GetInt("PlayerBank"));
+            // The next game has the lobby's 20 s a move; leaving it charges once more, and the back key in the lobby nothing.
+            Assert.Contains("LbTimer \"20\"", Game.Run("GameController OnBtnOnlinePlayPressed", "wait 0.3"));
+            Game.Run("key Escape", "GameController OnBtnNewGamePressed", "wait 0.3", "key Escape");
+            Assert.Equal(5000 - 2 * 178, PlayerPrefs.GetInt("PlayerBank"));
+            Assert.Equal(2, PlayerPrefs.GetInt("LoseC"));
+        }
+
+        [Fact]
         public void Play_needs_a_network_route_and_the_bet_in_the_bank()
         {
             Game.Start();
@@ -67,6 +84,13 @@ namespace Tests
             PlayerPrefs.SetInt("PlayerBank", 150);
             Assert.Contains("ShopPanel", Game.Run("GameController OnBtnOnlinePlayPressed", "wait 0.5"));
             Assert.False(GameObject.Find("Appward").GetComponent<appwarp>().enabled);
+            // The back key closes the shop; the next refused Play and the Shop button show it again.
+            string screen = Game.Run("key Escape", "wait 0.3");
+            Assert.StartsWith("scene _Online", screen);
+            Assert.DoesNotContain("ShopPanel", screen);
+            Assert.Contains("ShopPanel", Game.Run("GameController OnBtnOnlinePlayPressed", "wait 0.5"));
+            Assert.DoesNotContain("ShopPanel", Game.Run("GameController OnBtnShopClosePressed", "wait 0.3"));
+            Assert.Contains("ShopPanel", Game.Run("GameController OnBtnShopPressed", "wait 0.3"));
         }
     }
 }
