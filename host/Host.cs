@@ -149,8 +149,9 @@ public static class Host
         urls = Application.openedURLs.Count;
         if (SoundManager.instance != null)
         {
-            Line(text, "sounds", SoundManager.instance.played.Skip(Math.Min(sounds, SoundManager.instance.played.Count)));
-            sounds = SoundManager.instance.played.Count;
+            var played = SoundManager.instance.source.played;
+            Line(text, "sounds", played.Skip(Math.Min(sounds, played.Count)).Select(clip => clip.name));
+            sounds = played.Count;
         }
         Line(text, "second user got", secondUser.received.Skip(received));
         received = secondUser.received.Count;

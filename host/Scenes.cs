@@ -23,14 +23,15 @@ public static class Scenes
     {
         Obj("GameController").AddComponent<GameController>();
         Obj("InitFirstTime").AddComponent<InitFirstTime>();
-        Obj("SoundManager").AddComponent<SoundManager>();
+        SoundManager sound = Obj("SoundManager").AddComponent<SoundManager>();
+        sound.source = sound.gameObject.AddComponent<AudioSource>();
+        sound.clickClip = new AudioClip { name = "click" };
+        sound.moveClip = new AudioClip { name = "move" };
+        sound.checkClip = new AudioClip { name = "check" };
         LoadingIndicator loading = Obj("LoadingIndicator").AddComponent<LoadingIndicator>();
         loading.loadingPanel = Panel("LoadingPanel", 0, loading.transform);
-        Transform container = Panel("ContainerLeft", 1).transform;
-        foreach (string button in new[] { "BtnSinglePlayer", "BtnTwoPlayers", "BtnPuzzles", "BtnOnline", "BtnShop", "BtnSettings", "BtnRateMe", "BtnMoreGames" })
-        {
-            Button(button, container);
-        }
+        Buttons(Panel("ContainerLeft", 1).transform, "BtnSinglePlayer", "BtnTwoPlayers", "BtnPuzzles", "BtnOnline",
+            "BtnShop", "BtnSettings", "BtnRateMe", "BtnMoreGames");
         Panel("QuitPanel", 0);
         Shop();
     }
@@ -40,7 +41,6 @@ public static class Scenes
         Obj("LbPlayAs").AddComponent<UI2DSprite>().sprite2D = Resources.Load<Sprite>("Sprites/player/White");
         Obj("SThumb").AddComponent<UI2DSprite>().sprite2D = Resources.Load<Sprite>("Sprites/player/level/lv1");
         Obj("ProgressDifficulty").AddComponent<UISlider>().onChange = s => GameController.instance.OnDifficultySliderChangeValue(s);
-        Buttons("BtnPlayAs", "BtnAddDifficulty", "BtnSubtractDifficulty", "BtnPlay", "BtnBack");
     }
 
     static void TwoPlayers()
@@ -51,7 +51,6 @@ public static class Scenes
         UISlider time = Obj("ProgressTime").AddComponent<UISlider>();
         time.value = 0.3f;
         time.onChange = s => GameController.instance.OnTimeSliderChangeValue(s);
-        Buttons("BtnAddTime", "BtnSubtractTime", "BtnNext", "BtnBack");
     }
 
     static void Puzzles()
@@ -71,9 +70,7 @@ public static class Scenes
         {
             scrollItem.starRating[i] = Obj("Star" + (i + 1), item.transform).AddComponent<UI2DSprite>();
         }
-        item.AddComponent<BoxCollider>();
         list.scrollItem = item;
-        Buttons("BtnBack");
     }
 
     static void Online()
@@ -81,65 +78,56 @@ public static class Scenes
         GameObject appward = Obj("Appward");
         appward.AddComponent<appwarp>().enabled = false;
         appward.AddComponent<AssemblyCSharp.Listener>().enabled = false;
-        Buttons("BtnPlay", "BtnShop", "BtnBack");
+        Buttons(null, "BtnPlay", "BtnShop", "BtnBack");
         Shop();
     }
 
     static void GameSinglePlayer()
     {
-        SinglePlayerManager manager = Obj("SinglePlayerManager").AddComponent<SinglePlayerManager>();
+        SinglePlayerManager manager = Game<SinglePlayerManager>();
         manager.winPanel = Panel("WinPanel");
         manager.losePanel = Panel("LosePanel");
-        manager.stalePanel = Panel("StalePanel");
-        manager.promoPanel = Panel("PromoPanel");
-        Board();
-        Buttons("BtnUndo", "BtnRedo", "BtnPause");
+        Button("BtnUndo");
     }
 
     static void GameTwoPlayers()
     {
-        MultiPlayerManager manager = Obj("MultiPlayerManager").AddComponent<MultiPlayerManager>();
+        MultiPlayerManager manager = Game<MultiPlayerManager>();
         manager.winPanel1 = Panel("WinPanel1");
         manager.winPanel2 = Panel("WinPanel2");
-        manager.stalePanel = Panel("StalePanel");
-        manager.promoPanel = Panel("PromoPanel");
         manager.lbPlayer1 = Label("LbPlayer1", "");
         manager.lbPlayer2 = Label("LbPlayer2", "");
         manager.lbTimer = Label("LbTimer", "");
-        Board();
-        Buttons("BtnUndo", "BtnRedo", "BtnPause");
+        Button("BtnUndo");
     }
 
     static void GamePuzzles()
     {
-        PuzzleManager manager = Obj("PuzzleManager").AddComponent<PuzzleManager>();
+        PuzzleManager manager = Game<PuzzleManager>();
         manager.winPanel = Panel("WinPanel");
         manager.losePanel = Panel("LosePanel");
-        manager.stalePanel = Panel("StalePanel");
-        manager.promoPanel = Panel("PromoPanel");
         Label("LbPuzzlesStatus", "");
-        Board();
-        Buttons("BtnUndo", "BtnPause");
+        Button("BtnUndo");
     }
 
     static void GameOnline()
     {
-        ChessOnlineManager manager = Obj("ChessOnlineManager").AddComponent<ChessOnlineManager>();
+        ChessOnlineManager manager = Game<ChessOnlineManager>();
         manager.winPanel = Panel("WinPanel");
         manager.losePanel = Panel("LosePanel");
-        manager.stalePanel = Panel("StalePanel");
-        manager.promoPanel = Panel("PromoPanel");
         manager.lbTimer = Label("LbTimer", "");
-        Board();
-        Buttons("BtnPause");
     }
 
     /// <summary>
-    /// The board of every game scene: ChessMap3D with its square and piece prefabs (each piece
-    /// model is named by its FEN letter), the two capture tables, the markers and the pause panel.
+    /// What every game scene has: the mode's manager with its stalemate and promotion panels, and
+    /// the board: ChessMap3D with its square and piece prefabs (each piece model is named by its FEN
+    /// letter), the two capture tables, the markers and the pause panel.
     /// </summary>
-    static void Board()
+    static T Game<T>() where T : GameModeManager, new()
     {
+        T manager = Obj(typeof(T).Name).AddComponent<T>();
+        manager.stalePanel = Panel("StalePanel");
+        manager.promoPanel = Panel("PromoPanel");
         ChessMap3D map = Obj("ChessMap3D").AddComponent<ChessMap3D>();
         map.chessBoard = Obj("ChessBoard").transform;
         map.squareObj = EngineLoop.Prefab("Square");
@@ -154,6 +142,7 @@ public static class Scenes
         map.highLightRed = EngineLoop.Prefab("HighLightRed");
         map.clickEffect = EngineLoop.Prefab("ClickEffect");
         Panel("PausePanel");
+        return manager;
     }
 
     static ChessMap3D.PieceSet Pieces(string letters)
@@ -218,8 +207,8 @@ public static class Scenes
         Obj(name, parent).AddComponent<BoxCollider>();
     }
 
-    static void Buttons(params string[] names)
+    static void Buttons(Transform parent, params string[] names)
     {
-        foreach (string name in names) Button(name);
+        foreach (string name in names) Button(name, parent);
     }
 }

@@ -18,9 +18,6 @@ public class ChessOnlineManager : GameModeManager
     [HideInInspector]
     public int moveFrom, moveTo;
     public GameObject winPanel, losePanel;
-    public UILabel lbTimer;
-    float timeLeft;
-    bool over;
     /// <summary>
     /// A move that came before the board had started, made on the first Update.
     /// </summary>
@@ -35,8 +32,6 @@ public class ChessOnlineManager : GameModeManager
     {
         base.Start();
         GameStage.whoTurn = 1;
-        isPlayer1 = GameStage.masterRoom;
-        isPlayer2 = !isPlayer1;
         LoadingIndicator.instance.HideLoading();
     }
 
@@ -108,9 +103,7 @@ public class ChessOnlineManager : GameModeManager
         {
             return;
         }
-        timeLeft -= Time.deltaTime;
-        lbTimer.text = Mathf.CeilToInt(timeLeft).ToString();
-        if (timeLeft <= 0)
+        if (TimeRanOut())
         {
             EndGame(IsLocalTurn() ? losePanel : winPanel, IsLocalTurn() ? -1 : 1);
         }
@@ -127,8 +120,7 @@ public class ChessOnlineManager : GameModeManager
     /// </summary>
     void EndGame(GameObject panel, int result)
     {
-        over = true;
-        OnShowMessageOnScreen(panel, 0.2f, 1f);
+        ShowResult(panel);
         PlayerPrefs.SetInt("PlayerBank", PlayerPrefs.GetInt("PlayerBank", 0) + result * GameStage.bet);
         if (result > 0)
         {
@@ -143,6 +135,5 @@ public class ChessOnlineManager : GameModeManager
             GameController.instance.SaveDraw();
         }
         GameStage.isStarted = false;
-        GameStage.gStage = GameStage.GStage.GameOver;
     }
 }

@@ -10,9 +10,7 @@ public class MultiPlayerManager : GameModeManager
 {
     public static MultiPlayerManager instance;
     public GameObject winPanel1, winPanel2;
-    public UILabel lbPlayer1, lbPlayer2, lbTimer;
-    float timeLeft;
-    bool over;
+    public UILabel lbPlayer1, lbPlayer2;
 
     void Awake()
     {
@@ -37,11 +35,11 @@ public class MultiPlayerManager : GameModeManager
             if (ChessMap3D.instance.IsCheckMate())
             {
                 // The side to move is mated, so the other player wins.
-                EndGame(ChessMap3D.instance.SideToPlay() == (int)Side.WHITE ? winPanel2 : winPanel1);
+                ShowResult(ChessMap3D.instance.SideToPlay() == (int)Side.WHITE ? winPanel2 : winPanel1);
             }
             else if (ChessMap3D.instance.IsStaleMate())
             {
-                EndGame(stalePanel);
+                ShowResult(stalePanel);
             }
         }
         // The clock stops while paused, while a promotion waits and once the game is over.
@@ -49,18 +47,9 @@ public class MultiPlayerManager : GameModeManager
         {
             return;
         }
-        timeLeft -= Time.deltaTime;
-        lbTimer.text = Mathf.CeilToInt(timeLeft).ToString();
-        if (timeLeft <= 0)
+        if (TimeRanOut())
         {
-            EndGame(ChessMap3D.instance.SideToPlay() == (int)Side.WHITE ? winPanel2 : winPanel1);
+            ShowResult(ChessMap3D.instance.SideToPlay() == (int)Side.WHITE ? winPanel2 : winPanel1);
         }
-    }
-
-    void EndGame(GameObject panel)
-    {
-        over = true;
-        OnShowMessageOnScreen(panel, 0.2f, 1f);
-        GameStage.gStage = GameStage.GStage.GameOver;
     }
 }

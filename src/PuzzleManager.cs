@@ -22,7 +22,6 @@ public class PuzzleManager : GameModeManager
     {
         base.Start();
         Constants.isPlayAsWhite = true;
-        isPlayer1 = true;
         ShowMovesLeft();
     }
 
@@ -48,20 +47,17 @@ public class PuzzleManager : GameModeManager
         }
         if (ChessMap3D.instance.IsCheckMate())
         {
-            OnShowMessageOnScreen(winPanel, 0.2f, 1f);
+            ShowResult(winPanel);
             PlayerPrefs.SetInt(GameStage.StartingFen, 1);
-            GameStage.gStage = GameStage.GStage.GameOver;
         }
         else if (ChessMap3D.instance.IsStaleMate())
         {
-            OnShowMessageOnScreen(stalePanel, 0.2f, 1f);
-            GameStage.gStage = GameStage.GStage.GameOver;
+            ShowResult(stalePanel);
         }
         else if (ChessMap3D.instance.SideToPlay() == (int)Side.WHITE && moveCounter >= GameStage.maxMove)
         {
             // The computer has answered the last move the puzzle allows.
-            OnShowMessageOnScreen(losePanel, 0.2f, 1f);
-            GameStage.gStage = GameStage.GStage.GameOver;
+            ShowResult(losePanel);
         }
     }
 }

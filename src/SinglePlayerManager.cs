@@ -22,8 +22,6 @@ public class SinglePlayerManager : GameModeManager
     protected override void Start()
     {
         base.Start();
-        isPlayer1 = Constants.isPlayAsWhite;
-        isPlayer2 = !isPlayer1;
         if (!Constants.isPlayAsWhite)
         {
             ChessMap3D.instance.ComputerPlay(ChessMap3D.instance.computerThinkingTime);
@@ -39,7 +37,7 @@ public class SinglePlayerManager : GameModeManager
         bool playerToMove = ChessMap3D.instance.SideToPlay() == (Constants.isPlayAsWhite ? 1 : 0);
         if (ChessMap3D.instance.IsCheckMate())
         {
-            OnShowMessageOnScreen(playerToMove ? losePanel : winPanel, 0.2f, 1f);
+            ShowResult(playerToMove ? losePanel : winPanel);
             if (playerToMove)
             {
                 GameController.instance.SaveLose();
@@ -48,13 +46,11 @@ public class SinglePlayerManager : GameModeManager
             {
                 GameController.instance.SaveWin();
             }
-            GameStage.gStage = GameStage.GStage.GameOver;
         }
         else if (ChessMap3D.instance.IsStaleMate())
         {
-            OnShowMessageOnScreen(stalePanel, 0.2f, 1f);
+            ShowResult(stalePanel);
             GameController.instance.SaveDraw();
-            GameStage.gStage = GameStage.GStage.GameOver;
         }
     }
 }

@@ -1,15 +1,14 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Plays the click, move and check sounds. One instance, made in the menu scene, lives through
-/// every scene load as GameController does. The host has no audio, so each sound is kept in played.
+/// Plays the click, move and check sounds through the AudioSource and clips the scene hands it.
+/// One instance, made in the menu scene, lives through every scene load as GameController does.
 /// </summary>
 public class SoundManager : MonoBehaviour
 {
     public static SoundManager instance;
-    [HideInInspector]
-    public List<string> played = new List<string>();
+    public AudioSource source;
+    public AudioClip clickClip, moveClip, checkClip;
 
     void Awake()
     {
@@ -26,16 +25,16 @@ public class SoundManager : MonoBehaviour
 
     public void OnClickSound()
     {
-        played.Add("click");
+        source.PlayOneShot(clickClip);
     }
 
     public void OnMoveSound()
     {
-        played.Add("move");
+        source.PlayOneShot(moveClip);
     }
 
     public void OnCheckMateSound()
     {
-        played.Add("check");
+        source.PlayOneShot(checkClip);
     }
 }

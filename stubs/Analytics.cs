@@ -1,59 +1,50 @@
-// Stand-in for the analytics service: each screen's tracker keeps the events it was sent, in
-// order, in the shared list Events.
-using System.Collections.Generic;
-
-public class AnalyticsTracker
-{
-    public static readonly List<string> Events = new List<string>();
-
-    protected void Track(string name) => Events.Add(GetType().Name + "." + name);
-}
-
-public class AnalyticsMainMenu : AnalyticsTracker
+// Stand-in for the analytics service: each screen's tracker takes the events the game sends it,
+// and nothing here reads them.
+public class AnalyticsMainMenu
 {
     public static readonly AnalyticsMainMenu instance = new AnalyticsMainMenu();
 
-    public void OnTrackingEventSinglePlayer() => Track("SinglePlayer");
-    public void OnTrackingEventTwoPlayers() => Track("TwoPlayers");
-    public void OnTrackingEventPuzzles() => Track("Puzzles");
-    public void OnTrackingEventOnline() => Track("Online");
+    public void OnTrackingEventSinglePlayer() { }
+    public void OnTrackingEventTwoPlayers() { }
+    public void OnTrackingEventPuzzles() { }
+    public void OnTrackingEventOnline() { }
 }
 
 /// <summary>The single player screen's tracker (the name is the game's).</summary>
-public class AnalyticsSingplePlayer : AnalyticsTracker
+public class AnalyticsSingplePlayer
 {
     public static readonly AnalyticsSingplePlayer instance = new AnalyticsSingplePlayer();
 
-    public void OnTrackingEventMenu() => Track("Menu");
-    public void OnTrackingEventResume() => Track("Resume");
-    public void OnTrackingEventNewGame() => Track("NewGame");
-    public void OnTrackingEventUndo() => Track("Undo");
+    public void OnTrackingEventMenu() { }
+    public void OnTrackingEventResume() { }
+    public void OnTrackingEventNewGame() { }
+    public void OnTrackingEventUndo() { }
 }
 
-public class AnalyticsTwoPlayers : AnalyticsTracker
+public class AnalyticsTwoPlayers
 {
     public static readonly AnalyticsTwoPlayers instance = new AnalyticsTwoPlayers();
 
-    public void OnTrackingEventMenu() => Track("Menu");
-    public void OnTrackingEventResume() => Track("Resume");
-    public void OnTrackingEventNewGame() => Track("NewGame");
-    public void OnTrackingEventUndo() => Track("Undo");
+    public void OnTrackingEventMenu() { }
+    public void OnTrackingEventResume() { }
+    public void OnTrackingEventNewGame() { }
+    public void OnTrackingEventUndo() { }
 }
 
-public class AnalyticsPuzzles : AnalyticsTracker
+public class AnalyticsPuzzles
 {
     public static readonly AnalyticsPuzzles instance = new AnalyticsPuzzles();
 
-    public void OnTrackingEventMenu() => Track("Menu");
-    public void OnTrackingEventResume() => Track("Resume");
-    public void OnTrackingEventNewGame() => Track("NewGame");
+    public void OnTrackingEventMenu() { }
+    public void OnTrackingEventResume() { }
+    public void OnTrackingEventNewGame() { }
 }
 
-public class AnalyticsOnline : AnalyticsTracker
+public class AnalyticsOnline
 {
     public static readonly AnalyticsOnline instance = new AnalyticsOnline();
 
-    public void OnTrackingEventMenu() => Track("Menu");
-    public void OnTrackingEventResume() => Track("Resume");
-    public void OnTrackingEventNewGame() => Track("NewGame");
+    public void OnTrackingEventMenu() { }
+    public void OnTrackingEventResume() { }
+    public void OnTrackingEventNewGame() { }
 }

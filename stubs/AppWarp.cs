@@ -107,7 +107,7 @@ namespace AppWarp
             foreach (WarpClient other in Others()) other.listeners.ForEach(l => l.OnChatReceived(userName, message));
         }
 
-        public void LeaveRoom()
+        void LeaveRoom()
         {
             if (room == null) return;
             Room left = room;

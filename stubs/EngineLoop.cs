@@ -14,7 +14,7 @@ namespace UnityEngine
     public static class EngineLoop
     {
         /// <summary>Game time of one frame, in seconds.</summary>
-        public const float FrameTime = 0.02f;
+        const float FrameTime = 0.02f;
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();

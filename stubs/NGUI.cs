@@ -23,7 +23,7 @@ public class UI2DSprite : UIWidget
 
 public class UISlider : MonoBehaviour
 {
-    public int numberOfSteps = 11;
+    int numberOfSteps = 11;
     /// <summary>What the scene points the slider's change at.</summary>
     public Action<UISlider> onChange;
     float current;
@@ -45,11 +45,11 @@ public class UISlider : MonoBehaviour
 
 public class UIGrid : MonoBehaviour
 {
-    public enum Sorting { None, Alphabetic, Horizontal, Vertical, Custom }
+    public enum Sorting { Custom }
 
-    public Sorting sorting = Sorting.None;
+    public Sorting sorting;
     public bool repositionNow;
-    public float cellHeight = 100;
+    const float cellHeight = 100;
 
     /// <summary>Lays the children out in a column, in their order.</summary>
     public void Reposition()

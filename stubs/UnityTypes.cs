@@ -1,7 +1,7 @@
 // Stand-in for the rest of the Unity engine's API that the game's scripts call (UnityEngine,
 // UnityEngine.SceneManagement): values, game time, input, the log, the application and device
-// settings, PlayerPrefs kept in a file from one start to the next, and Resources read from the
-// Resources folder.
+// settings, audio that records what it plays, PlayerPrefs kept in a file from one start to the
+// next, and Resources read from the Resources folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,8 +33,6 @@ namespace UnityEngine
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Math.Clamp(t, 0f, 1f);
-
-        public override string ToString() => "(" + x + ", " + y + ", " + z + ")";
     }
 
     public struct Quaternion
@@ -85,7 +83,7 @@ namespace UnityEngine
         public static void LogException(Exception e) => Console.Error.WriteLine(e);
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -108,12 +106,11 @@ namespace UnityEngine
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class Screen
     {
-        public static int sleepTimeout = SleepTimeout.SystemSetting;
+        public static int sleepTimeout;
     }
 
     /// <summary>
@@ -151,7 +148,7 @@ namespace UnityEngine
             Save();
         }
 
-        public static void Save()
+        static void Save()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
             File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
@@ -166,6 +163,18 @@ namespace UnityEngine
         internal static void Unload() => values = null;
     }
 
+    public class AudioClip : Object { }
+
+    /// <summary>
+    /// There is no sound device here: the source keeps the clips it was asked to play.
+    /// </summary>
+    public class AudioSource : Behaviour
+    {
+        public readonly List<AudioClip> played = new List<AudioClip>();
+
+        public void PlayOneShot(AudioClip clip) => played.Add(clip);
+    }
+
     public class TextAsset : Object
     {
         public string text;
@@ -174,23 +183,19 @@ namespace UnityEngine
     public class Sprite : Object { }
 
     /// <summary>
-    /// Reads the Resources folder beside the program (or UNITY_RESOURCES): text files as TextAsset,
-    /// images as Sprite named after the file.
+    /// Reads the Resources folder beside the program: JSON files as TextAsset, images as Sprite
+    /// named after the file.
     /// </summary>
     public static class Resources
     {
-        static readonly string[] textExtensions = { ".json", ".txt", ".bytes" };
-
         public static Object Load(string path)
         {
-            string dir = Environment.GetEnvironmentVariable("UNITY_RESOURCES") is string d && d != ""
-                ? d : Path.Combine(AppContext.BaseDirectory, "Resources");
-            string full = Path.Combine(dir, path);
+            string full = Path.Combine(AppContext.BaseDirectory, "Resources", path);
             string file = Directory.Exists(Path.GetDirectoryName(full))
                 ? Directory.GetFiles(Path.GetDirectoryName(full), Path.GetFileName(full) + ".*").OrderBy(f => f).FirstOrDefault()
                 : null;
             if (file == null) return null;
-            if (textExtensions.Contains(Path.GetExtension(file))) return new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) };
+            if (Path.GetExtension(file) == ".json") return new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) };
             return new Sprite { name = Path.GetFileName(path) };
         }
 

@@ -9,7 +9,7 @@ namespace StansAssets.Animation
 {
     public class iTween : MonoBehaviour
     {
-        public enum EaseType { linear, easeInCirc, easeInCubic, easeOutCubic }
+        public enum EaseType { easeInCirc, easeInCubic }
 
         bool scale;
         Vector3 from, to;

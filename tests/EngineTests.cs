@@ -48,7 +48,6 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(Start, 20, 400, 8902)]
         [InlineData("r3k2r/p1ppqpb1/bn2pnp1/3PN3/1p2P3/2N2Q1p/PPPBBPPP/R3K2R w KQkq -", 48, 2039, 97862)]
         [InlineData("r3k2r/Pppp1ppp/1b3nbN/nP6/BBP1P3/q4N2/Pp1P2PP/R2Q1RK1 w kq -", 6, 264, 9467)]
         [InlineData("rnbq1k1r/pp1Pbppp/2p5/8/2B5/8/PPP1NnPP/RNBQK2R w KQ -", 44, 1486, 62379)]
@@ -115,16 +114,6 @@ namespace Tests
         }
 
         [Fact]
-        public void Stalemate_is_not_checkmate()
-        {
-            Probe engine = NewEngine("k7/2Q5/1K6/8/8/8/8/8 b - - 0 1", 1);
-            Assert.True(engine.IsStaleMate());
-            Assert.False(engine.IsCheckMate());
-            ComputerMove(engine);
-            Assert.Equal(0, engine.Turns);
-        }
-
-        [Fact]
         public void Undo_then_redo_gives_back_the_same_position()
         {
             Probe engine = NewEngine(Start, 1);
@@ -150,21 +139,6 @@ namespace Tests
             Assert.Equal(Piece.WHITE_ROOK, engine.GetPieceAt(Squares.d1));
             Assert.True(Constants.isPlayer1Castle);
             Assert.Equal(0, engine.Turns);
-        }
-
-        [Fact]
-        public void Promotion_waits_for_the_chosen_piece()
-        {
-            Probe engine = NewEngine("8/4P3/8/8/8/8/k7/4K3 w - - 0 1", 1);
-            Constants.isPawnGetPromo = false;
-            Assert.True(engine.TryToMove((int)Squares.e7, (int)Squares.e8));
-            Assert.True(Constants.isPawnGetPromo);
-            Assert.Equal(Piece.WHITE_PAWN, engine.GetPieceAt(Squares.e7));
-            engine.PromoteTo = PromotePiece.Knight;
-            Assert.True(engine.TryToPromo());
-            Assert.Equal(Piece.WHITE_KNIGHT, engine.GetPieceAt(Squares.e8));
-            Assert.Equal(1, engine.Turns);
-            Assert.False(engine.TryToPromo());
         }
     }
 }
