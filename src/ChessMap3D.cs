@@ -596,13 +596,7 @@ public class ChessMap3D : Engine
 
         iTween.MoveTo(squaresObj[(int)LastSquareFrom].GetChild(0).gameObject, iTween.Hash("x", toPos.x, "y", toPos.y, "z", toPos.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
 
-        // A pawn taken en passant stands beside the from square, on the target's file, with a
-        // model the engine no longer holds; it joins the target's captures.
-        int epSquare = (int)LastSquareFrom / 8 * 8 + (int)LastSquareTo % 8;
-        if (epSquare != (int)LastSquareFrom && squaresObj[epSquare].childCount >= 1 && GetPieceAt((Squares)epSquare) == Piece.EMPTY)
-        {
-            squaresObj[epSquare].GetChild(0).SetParent(squaresObj[(int)LastSquareTo]);
-        }
+        GatherEnPassant((int)LastSquareFrom, (int)LastSquareTo);
         if (squaresObj[(int)LastSquareTo].childCount >= 1)
         {
             for (int i = 0; i < squaresObj[(int)LastSquareTo].childCount; i++)
@@ -634,14 +628,28 @@ public class ChessMap3D : Engine
         
 	}
 
+    /// <summary>
+    /// Called once the engine has made a move. A pawn taken en passant stands beside the from
+    /// square, on the target's file, with a model the engine no longer holds; it is put on the
+    /// target square, whose captures go to the table.
+    /// </summary>
+    public void GatherEnPassant(int from, int to)
+    {
+        int epSquare = from / 8 * 8 + to % 8;
+        if (epSquare != from && squaresObj[epSquare].childCount >= 1 && GetPieceAt(epSquare) == Piece.EMPTY)
+        {
+            squaresObj[epSquare].GetChild(0).SetParent(squaresObj[to]);
+        }
+    }
+
 	/// <summary>
 	/// Moves the from and to highlights onto the computer's move, then animates it.
 	/// </summary>
 	public override void OnComputerPlayed(int from, int to)
 	{
         // Indices 0 to 7 and 56 to 63 are the 8th-rank and 1st-rank squares. A queen, rook,
-        // knight or bishop found there on arrival is treated as a promotion. The whole board is rebuilt after 0.3 s, once the
-        // move animation (0.2 s) has finished.
+        // knight or bishop found there on arrival is treated as a promotion. The whole board is
+        // rebuilt after 0.3 s, once the move animation (0.2 s) has finished.
         if(to <= 7 || to == 56 || to == 57 || to == 58 || to == 59 || to == 60 
         || to == 61 || to == 62 || to == 63){
             Debug.Log("computer play to:" + to);

@@ -74,19 +74,11 @@ public class PieceMover : MonoBehaviour
     /// </summary>
     public bool MakeMove(int from)
     {
-        Piece piece = manager.GetPieceAt(from);
-        bool enPassant = (piece == Piece.WHITE_PAWN || piece == Piece.BLACK_PAWN) && from % 8 != index % 8
-            && manager.GetPieceAt(index) == Piece.EMPTY;
         if (!manager.TryToMove(from, index))
         {
             return false;
         }
-        if (enPassant)
-        {
-            // The pawn taken en passant stands beside the mover, not on the target, so it is put
-            // on the target for UpdatePlayerPiece to send to the table.
-            manager.squaresObj[from / 8 * 8 + index % 8].GetChild(0).SetParent(transform);
-        }
+        manager.GatherEnPassant(from, index);
         Transform model = manager.squaresObj[from].GetChild(0);
         manager.UpdatePlayerPiece(from, index);
         model.SetParent(transform);
