@@ -150,7 +150,7 @@ public static class Host
         if (SoundManager.instance != null)
         {
             var played = SoundManager.instance.source.played;
-            Line(text, "sounds", played.Skip(Math.Min(sounds, played.Count)).Select(clip => clip.name));
+            Line(text, "sounds", played.Skip(sounds).Select(clip => clip.name));
             sounds = played.Count;
         }
         Line(text, "second user got", secondUser.received.Skip(received));
