@@ -28,6 +28,9 @@ public class UISlider : MonoBehaviour
     public Action<UISlider> onChange;
     float current;
 
+    /// <summary>As NGUI's slider does, hands its starting value to onChange once as it starts.</summary>
+    void Start() => onChange?.Invoke(this);
+
     /// <summary>Kept on a step between 0 and 1; a new value calls onChange.</summary>
     public float value
     {

@@ -48,6 +48,9 @@ namespace Tests
             Assert.Contains("panels: WinPanel1\n", Game.Run("wait 1"));
             // The game is over: no more moves.
             Assert.Contains("  7 p p p p p p p p\n", Game.Run("tap 12", "tap 28"));
+            // New Game: the setup's slider still stands at 20 s, and the new game gives 20 s.
+            Assert.Contains("SThumb \"20\"", Game.Run("GameController OnBtnNewGamePressed", "wait 0.3"));
+            Assert.Contains("LbTimer \"20\"", Game.Run("GameController OnBtnTwoPlayerNextPressed", "wait 1.2"));
         }
     }
 }
