@@ -184,6 +184,7 @@ public static class FEN
             if ((board.CastlePermission & WCD) != 0) fen += "Q";
             if ((board.CastlePermission & BCA) != 0) fen += "k";
             if ((board.CastlePermission & BCD) != 0) fen += "q";
+            if ((board.CastlePermission & (WCA | WCD | BCA | BCD)) == 0) fen += "-";
             if(board.EnPassantSq != Squares.None)
                 fen += " " + board.EnPassantSq.ToString().ToLower();
             else fen +=" - ";

@@ -231,7 +231,7 @@ public class GameController : MonoBehaviour {
 	/// depth 1.
 	/// </summary>
 	public void OnDifficultySliderChangeValue(UISlider slider){
-		string str = slider.value.ToString ();
+		string str = slider.value.ToString (System.Globalization.CultureInfo.InvariantCulture);
 		UI2DSprite lbLevelSprite = GameObject.Find ("SThumb").GetComponent<UI2DSprite> ();
 		Debug.Log ("Difficulty Level:" + str);
 		switch (str) {
@@ -392,7 +392,7 @@ public class GameController : MonoBehaviour {
 	/// 55. An unmatched string falls back to 5.
 	/// </summary>
 	public void OnTimeSliderChangeValue(UISlider slider){
-		string str = slider.value.ToString ();
+		string str = slider.value.ToString (System.Globalization.CultureInfo.InvariantCulture);
 		UILabel lbLevel= GameObject.Find ("SThumb").GetComponent<UILabel> ();
 		switch (str) {
 		case "0":
@@ -625,7 +625,6 @@ public class GameController : MonoBehaviour {
 		Constants.isPreparingToMove = false;
 		Constants.player1Name = "Player 1";
 		Constants.player2Name = "Player 2";
-		GameStage.bet = 200;
 		GameStage.gStage = GameStage.GStage.GamePlay;
 		if (GameStage.gMode == GameStage.GMode.SinglePlayer) {
 			AnalyticsSingplePlayer.instance.OnTrackingEventNewGame();
@@ -656,6 +655,7 @@ public class GameController : MonoBehaviour {
 			Constants.timerPlayer = 20;
 			SceneManager.LoadScene ("_Online");
 		}
+		GameStage.bet = 200;
 	}
 
 	/// <summary>

@@ -983,7 +983,7 @@ public static class MoveGen
                         moves[MoveCount].move = (index | to << 6 | ((int)Pieces.WPawn << 12) | ((int)MoveFlag.WPAWN_EN_PASSENT));
                         // The en passant score reads the table with a fixed victim index instead
                         // of the board, because the target square is empty.
-                        moves[MoveCount].score = MvvLva.Table[Ops.W_PAWN_INDEX][pieces[index]];
+                        moves[MoveCount].score = MvvLva.Table[Ops.W_PAWN_INDEX][pieces[index]] + 1000000;
 
                         MoveCount++;
                     }
@@ -1006,22 +1006,22 @@ public static class MoveGen
                     if ((Ops.Pow2[to] & SquareMasks.Rank8Mask) != 0)
                     {
                         moves[MoveCount].move = (index | to << 6 | ((int)Pieces.WPawn << 12) | (captured << 16) | ((int)MoveFlag.WKNIGHT_PROMO));
-                        moves[MoveCount].score = 0;
+                        moves[MoveCount].score = MvvLva.Table[captured][pieces[index]] + 1000000;
 
                         MoveCount++;
 
                         moves[MoveCount].move = (index | to << 6 | ((int)Pieces.WPawn << 12) | (captured << 16) | ((int)MoveFlag.WBISHOP_PROMO));
-                        moves[MoveCount].score = 0;
+                        moves[MoveCount].score = MvvLva.Table[captured][pieces[index]] + 1000000;
 
                         MoveCount++;
 
                         moves[MoveCount].move = (index | to << 6 | ((int)Pieces.WPawn << 12) | (captured << 16) | ((int)MoveFlag.WROOK_PROMO));
-                        moves[MoveCount].score = 0;
+                        moves[MoveCount].score = MvvLva.Table[captured][pieces[index]] + 1000000;
 
                         MoveCount++;
 
                         moves[MoveCount].move = (index | to << 6 | ((int)Pieces.WPawn << 12) | (captured << 16) | ((int)MoveFlag.WQUEEN_PROMO));
-                        moves[MoveCount].score = 0;
+                        moves[MoveCount].score = MvvLva.Table[captured][pieces[index]] + 1000000;
 
                         MoveCount++;
                     }
@@ -1208,7 +1208,7 @@ public static class MoveGen
                         moves[MoveCount].move = (index | to << 6 | ((int)Pieces.BPawn << 12) | ((int)MoveFlag.BPAWN_EN_PASSENT));
                         // As for white, a fixed victim index is used because the en passant target
                         // square is empty.
-                        moves[MoveCount].score = MvvLva.Table[Ops.W_PAWN_INDEX][pieces[index]];
+                        moves[MoveCount].score = MvvLva.Table[Ops.W_PAWN_INDEX][pieces[index]] + 1000000;
 
                         MoveCount++;
                     }

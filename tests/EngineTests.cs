@@ -63,7 +63,7 @@ namespace Tests
         [Fact]
         public void Fen_comes_out_as_it_went_in()
         {
-            foreach (string fen in new[] { Start, "r3k2r/8/8/8/3pP3/8/8/R3K2R b Kq e3", "k7/8/2K5/8/8/8/8/1R6 w  - " })
+            foreach (string fen in new[] { Start, "r3k2r/8/8/8/3pP3/8/8/R3K2R b Kq e3", "k7/8/2K5/8/8/8/8/1R6 w - - " })
             {
                 Board board = new Board();
                 board.BoardFromFen(fen);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -36,6 +37,7 @@ namespace Tests
             }
             EngineLoop.Reset();
             PlayerPrefs.DeleteAll();
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -11,6 +12,10 @@ namespace Tests
         {
             Assert.StartsWith("scene _Menu", Game.Start());
             Assert.StartsWith("scene _1Player", Game.Run("GameController OnBtnSinglePlayerPressed"));
+            // The difficulty reads the same on a device that writes 0,2 for 0.2.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Assert.Contains("SThumb lv3", Game.Run("GameController OnBtnAddDifficultyPressed", "GameController OnBtnAddDifficultyPressed"));
+            Assert.Equal(3, Constants.deepForAI);
             Assert.Empty(EngineLoop.Errors);
         }
 

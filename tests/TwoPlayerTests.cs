@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -41,7 +42,10 @@ namespace Tests
         [Fact]
         public void Running_out_of_time_gives_the_other_player_the_win()
         {
-            Play();
+            Game.Start();
+            // The slider's 20 s hold on a device that writes 0,3 for 0.3.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Game.Run("GameController OnBtnTwoPlayersPressed", "GameController OnBtnTwoPlayerNextPressed", "wait 1.2");
             Assert.Contains("LbTimer \"11\"", Game.Run("wait 9.5"));
             string screen = Game.Run("tap 52", "tap 36", "wait 19.5");
             Assert.DoesNotContain("WinPanel", screen);
