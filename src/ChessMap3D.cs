@@ -40,15 +40,15 @@ public class ChessMap3D : Engine
     private GameObject highLightR;
     [HideInInspector]
     public GameObject clickE;
-    /// <summary>
-    /// Captured pieces are recorded with the value of movingCounter when they were taken, so Undo
-    /// can find and remove the ones for the move it reverts.
-    /// </summary>
     private Vector2 origPieceSize = Vector2.zero;
     private int undoCounter;
     private int movingCounter;
     Squares LastSquareFrom = Squares.None;
     Squares LastSquareTo = Squares.None;
+    /// <summary>
+    /// Captured pieces are recorded with the value of movingCounter when they were taken, so Undo
+    /// can find and remove the ones for the move it reverts.
+    /// </summary>
     ArrayList squareKillingIndexP1 = new ArrayList();
     ArrayList squareKillingIndexP2 = new ArrayList();
     /// <summary>
@@ -127,7 +127,7 @@ public class ChessMap3D : Engine
     public void GetToPromo()
     {
         for(int a=0;a<squaresObj.Length;a++){
-            if(GetPieceAt((Squares)a) != Piece.EMPTY){
+            if(GetPieceAt(a) != Piece.EMPTY){
                 Destroy(squaresObj[a].GetChild(0).gameObject);
             }
         }
@@ -220,14 +220,14 @@ public class ChessMap3D : Engine
                 Constants.isPlayer1Castle = false;
                        
                        if (lastSquareTo == (int)Squares.g1) {
-                            GameObject objP61 = squaresObj[(int)Squares.h1].GetChild(0).gameObject;
-                            iTween.MoveTo(objP61, iTween.Hash("x", squaresObj[(int)Squares.f1].position.x, "y", squaresObj[(int)Squares.f1].position.y, "z", squaresObj[(int)Squares.f1].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
+                            GameObject rook = squaresObj[(int)Squares.h1].GetChild(0).gameObject;
+                            iTween.MoveTo(rook, iTween.Hash("x", squaresObj[(int)Squares.f1].position.x, "y", squaresObj[(int)Squares.f1].position.y, "z", squaresObj[(int)Squares.f1].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
                 
-                            objP61.transform.SetParent(squaresObj[(int)Squares.f1]);
-                        } else if (GetPieceAt((Squares)56) == Piece.EMPTY) {
-                            GameObject objP59 = squaresObj[(int)Squares.a1].GetChild(0).gameObject;
-                            iTween.MoveTo(objP59, iTween.Hash("x", squaresObj[(int)Squares.d1].position.x, "y", squaresObj[(int)Squares.d1].position.y, "z", squaresObj[(int)Squares.d1].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
-                            objP59.transform.SetParent(squaresObj[(int)Squares.d1]);
+                            rook.transform.SetParent(squaresObj[(int)Squares.f1]);
+                        } else if (GetPieceAt(Squares.a1) == Piece.EMPTY) {
+                            GameObject rook = squaresObj[(int)Squares.a1].GetChild(0).gameObject;
+                            iTween.MoveTo(rook, iTween.Hash("x", squaresObj[(int)Squares.d1].position.x, "y", squaresObj[(int)Squares.d1].position.y, "z", squaresObj[(int)Squares.d1].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
+                            rook.transform.SetParent(squaresObj[(int)Squares.d1]);
                         }
             }
             if (Constants.isPlayer2Castle == true)
@@ -236,15 +236,15 @@ public class ChessMap3D : Engine
                 Constants.isPlayer2Castle = false;
                         if (lastSquareTo == (int)Squares.g8)
                         {
-                            GameObject obj5 = squaresObj[(int)Squares.h8].GetChild(0).gameObject;
-                            iTween.MoveTo(obj5, iTween.Hash("x", squaresObj[(int)Squares.f8].position.x, "y", squaresObj[(int)Squares.f8].position.y, "z", squaresObj[(int)Squares.f8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
-                            obj5.transform.SetParent(squaresObj[(int)Squares.f8]);
+                            GameObject rook = squaresObj[(int)Squares.h8].GetChild(0).gameObject;
+                            iTween.MoveTo(rook, iTween.Hash("x", squaresObj[(int)Squares.f8].position.x, "y", squaresObj[(int)Squares.f8].position.y, "z", squaresObj[(int)Squares.f8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
+                            rook.transform.SetParent(squaresObj[(int)Squares.f8]);
                         }
-                        else if (GetPieceAt((Squares)0) == Piece.EMPTY)
+                        else if (GetPieceAt(Squares.a8) == Piece.EMPTY)
                         {
-                            GameObject obj3 = squaresObj[(int)Squares.a8].GetChild(0).gameObject;
-                            iTween.MoveTo(obj3, iTween.Hash("x", squaresObj[(int)Squares.d8].position.x, "y", squaresObj[(int)Squares.d8].position.y, "z", squaresObj[(int)Squares.d8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
-                            obj3.transform.SetParent(squaresObj[(int)Squares.d8]);
+                            GameObject rook = squaresObj[(int)Squares.a8].GetChild(0).gameObject;
+                            iTween.MoveTo(rook, iTween.Hash("x", squaresObj[(int)Squares.d8].position.x, "y", squaresObj[(int)Squares.d8].position.y, "z", squaresObj[(int)Squares.d8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
+                            rook.transform.SetParent(squaresObj[(int)Squares.d8]);
                         }
             }
         }
@@ -260,13 +260,13 @@ public class ChessMap3D : Engine
                     Debug.Log("p1 castle");
                     Constants.isPlayer1Castle = false;
                             if (lastSquareTo == (int)Squares.g1){
-                                GameObject obj1 = squaresObj[(int)Squares.h1].GetChild(0).gameObject;
-                                iTween.MoveTo(obj1, iTween.Hash("x", squaresObj[(int)Squares.f1].position.x, "y", squaresObj[(int)Squares.f1].position.y, "z", squaresObj[(int)Squares.f1].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
-                                obj1.transform.SetParent(squaresObj[(int)Squares.f1]);
-                            }else if (GetPieceAt((Squares)56) == Piece.EMPTY){
-                                GameObject obj2 = squaresObj[(int)Squares.a1].GetChild(0).gameObject;
-                                iTween.MoveTo(obj2, iTween.Hash("x", squaresObj[(int)Squares.d1].position.x, "y", squaresObj[(int)Squares.d1].position.y, "z", squaresObj[(int)Squares.d1].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
-                                obj2.transform.SetParent(squaresObj[(int)Squares.d1]);
+                                GameObject rook = squaresObj[(int)Squares.h1].GetChild(0).gameObject;
+                                iTween.MoveTo(rook, iTween.Hash("x", squaresObj[(int)Squares.f1].position.x, "y", squaresObj[(int)Squares.f1].position.y, "z", squaresObj[(int)Squares.f1].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
+                                rook.transform.SetParent(squaresObj[(int)Squares.f1]);
+                            }else if (GetPieceAt(Squares.a1) == Piece.EMPTY){
+                                GameObject rook = squaresObj[(int)Squares.a1].GetChild(0).gameObject;
+                                iTween.MoveTo(rook, iTween.Hash("x", squaresObj[(int)Squares.d1].position.x, "y", squaresObj[(int)Squares.d1].position.y, "z", squaresObj[(int)Squares.d1].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
+                                rook.transform.SetParent(squaresObj[(int)Squares.d1]);
                             }
                 }
                 
@@ -279,15 +279,15 @@ public class ChessMap3D : Engine
                             if (lastSquareTo == (int)Squares.g8)
                             {
                                 Debug.Log("p1 castle");
-                                GameObject obj3 = squaresObj[(int)Squares.h8].GetChild(0).gameObject;
-                                iTween.MoveTo(obj3, iTween.Hash("x", squaresObj[(int)Squares.f8].position.x, "y", squaresObj[(int)Squares.f8].position.y, "z", squaresObj[(int)Squares.f8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
-                                obj3.transform.SetParent(squaresObj[(int)Squares.f8]);
+                                GameObject rook = squaresObj[(int)Squares.h8].GetChild(0).gameObject;
+                                iTween.MoveTo(rook, iTween.Hash("x", squaresObj[(int)Squares.f8].position.x, "y", squaresObj[(int)Squares.f8].position.y, "z", squaresObj[(int)Squares.f8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
+                                rook.transform.SetParent(squaresObj[(int)Squares.f8]);
                             }
-                            else if (GetPieceAt((Squares)0) == Piece.EMPTY)
+                            else if (GetPieceAt(Squares.a8) == Piece.EMPTY)
                             {
-                                GameObject obj4 = squaresObj[(int)Squares.a8].GetChild(0).gameObject;
-                                iTween.MoveTo(obj4, iTween.Hash("x", squaresObj[(int)Squares.d8].position.x, "y", squaresObj[(int)Squares.d8].position.y, "z", squaresObj[(int)Squares.d8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
-                                obj4.transform.SetParent(squaresObj[(int)Squares.d8]);
+                                GameObject rook = squaresObj[(int)Squares.a8].GetChild(0).gameObject;
+                                iTween.MoveTo(rook, iTween.Hash("x", squaresObj[(int)Squares.d8].position.x, "y", squaresObj[(int)Squares.d8].position.y, "z", squaresObj[(int)Squares.d8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
+                                rook.transform.SetParent(squaresObj[(int)Squares.d8]);
                             }
                 }
                 
@@ -301,16 +301,16 @@ public class ChessMap3D : Engine
                             {
                                 
                                 Debug.Log("p2 castle");
-                                GameObject objP5 = squaresObj[(int)Squares.h8].GetChild(0).gameObject;
-                                iTween.MoveTo(objP5, iTween.Hash("x", squaresObj[(int)Squares.f8].position.x, "y", squaresObj[(int)Squares.f8].position.y, "z", squaresObj[(int)Squares.f8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
-                                objP5.transform.SetParent(squaresObj[(int)Squares.f8]);
+                                GameObject rook = squaresObj[(int)Squares.h8].GetChild(0).gameObject;
+                                iTween.MoveTo(rook, iTween.Hash("x", squaresObj[(int)Squares.f8].position.x, "y", squaresObj[(int)Squares.f8].position.y, "z", squaresObj[(int)Squares.f8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
+                                rook.transform.SetParent(squaresObj[(int)Squares.f8]);
                             }
-                            else if (GetPieceAt((Squares)0) == Piece.EMPTY)
+                            else if (GetPieceAt(Squares.a8) == Piece.EMPTY)
                             {
-                                GameObject objP3 = squaresObj[(int)Squares.a8].GetChild(0).gameObject;
-                                iTween.MoveTo(objP3, iTween.Hash("x", squaresObj[(int)Squares.d8].position.x, "y", squaresObj[(int)Squares.d8].position.y, "z", squaresObj[(int)Squares.d8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
+                                GameObject rook = squaresObj[(int)Squares.a8].GetChild(0).gameObject;
+                                iTween.MoveTo(rook, iTween.Hash("x", squaresObj[(int)Squares.d8].position.x, "y", squaresObj[(int)Squares.d8].position.y, "z", squaresObj[(int)Squares.d8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
 
-                                objP3.transform.SetParent(squaresObj[(int)Squares.d8]);
+                                rook.transform.SetParent(squaresObj[(int)Squares.d8]);
                             }
                 }
                 
@@ -328,7 +328,7 @@ public class ChessMap3D : Engine
             {
                 // In single-player and puzzle modes, the local player's colour decides which table
                 // takes the capture.
-                if ((GameStage.gMode == GameStage.GMode.Easy) || (GameStage.gMode == GameStage.GMode.Puzzle))
+                if ((GameStage.gMode == GameStage.GMode.SinglePlayer) || (GameStage.gMode == GameStage.GMode.Puzzle))
                 {
                     if (Constants.isPlayAsWhite)
                     {
@@ -415,16 +415,16 @@ public class ChessMap3D : Engine
         movingCounter++;
         Debug.Log("On Turn Switch - Moving Counter:" + movingCounter + "-" + GameStage.whoTurn);
         SoundManager.instance.OnMoveSound();
-        // mySideP is compared with SideToPlay(). It is 1 for a white player offline and 1 for the
+        // mySide is compared with SideToPlay(). It is 1 for a white player offline and 1 for the
         // room master online.
-        int mySideP = 0;
+        int mySide = 0;
         if (GameStage.gMode == GameStage.GMode.Online)
         {
             if (GameStage.masterRoom)
             {
-                mySideP = 1;
+                mySide = 1;
             }
-            else { mySideP = 0; }
+            else { mySide = 0; }
 
             // Online turn ownership is a 0/1 toggle, flipped on every switch.
             if (GameStage.whoTurn == 0)
@@ -444,19 +444,19 @@ public class ChessMap3D : Engine
             if (Constants.isPlayAsWhite)
             {
 
-                mySideP = 1;
+                mySide = 1;
             }else
             {
-                mySideP = 0;
+                mySide = 0;
 
             }
         }
         
         // It is the local side's turn. Undo is enabled in the offline modes, and the mode manager
         // is told player 1 acts.
-        if (SideToPlay() == mySideP)
+        if (SideToPlay() == mySide)
         {
-            if (GameStage.gMode == GameStage.GMode.Easy)
+            if (GameStage.gMode == GameStage.GMode.SinglePlayer)
             {
                 GameObject.Find("BtnUndo").GetComponent<BoxCollider>().enabled = true;
                 SinglePlayerManager.instance.isPlayer1 = true;
@@ -487,7 +487,7 @@ public class ChessMap3D : Engine
             // It is the opponent's turn. In single-player and puzzle modes the computer thinks for
             // computerThinkingTime and undo stays disabled. Two-player keeps undo enabled for both
             // sides.
-            if ((GameStage.gMode == GameStage.GMode.Easy))
+            if ((GameStage.gMode == GameStage.GMode.SinglePlayer))
             {
                 ComputerPlay(computerThinkingTime);
                 GameObject.Find("BtnUndo").GetComponent<BoxCollider>().enabled = false;
@@ -564,29 +564,29 @@ public class ChessMap3D : Engine
             {
                 if (LastSquareTo == Squares.g8)
                 {
-                    GameObject obj7 = squaresObj[(int)Squares.h8].GetChild(0).gameObject;
-                    iTween.MoveTo(obj7, iTween.Hash("x", squaresObj[(int)Squares.f8].position.x, "y", squaresObj[(int)Squares.f8].position.y, "z", squaresObj[(int)Squares.f8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
-                    obj7.transform.SetParent(squaresObj[(int)Squares.f8]);
+                    GameObject rook = squaresObj[(int)Squares.h8].GetChild(0).gameObject;
+                    iTween.MoveTo(rook, iTween.Hash("x", squaresObj[(int)Squares.f8].position.x, "y", squaresObj[(int)Squares.f8].position.y, "z", squaresObj[(int)Squares.f8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
+                    rook.transform.SetParent(squaresObj[(int)Squares.f8]);
                 }
-                else if (GetPieceAt((Squares)0) == Piece.EMPTY)
+                else if (GetPieceAt(Squares.a8) == Piece.EMPTY)
                 {
-                    GameObject obj0 = squaresObj[(int)Squares.a8].GetChild(0).gameObject;
-                    iTween.MoveTo(obj0, iTween.Hash("x", squaresObj[(int)Squares.d8].position.x, "y", squaresObj[(int)Squares.d8].position.y, "z", squaresObj[(int)Squares.d8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
-                    obj0.transform.SetParent(squaresObj[(int)Squares.d8]);
+                    GameObject rook = squaresObj[(int)Squares.a8].GetChild(0).gameObject;
+                    iTween.MoveTo(rook, iTween.Hash("x", squaresObj[(int)Squares.d8].position.x, "y", squaresObj[(int)Squares.d8].position.y, "z", squaresObj[(int)Squares.d8].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
+                    rook.transform.SetParent(squaresObj[(int)Squares.d8]);
                 }
             }
             
         }else{
             if(Constants.isPlayer2Castle == true){
                 if (LastSquareTo == Squares.g1){
-                    GameObject objP61 = squaresObj[(int)Squares.h1].GetChild(0).gameObject;
-                    iTween.MoveTo(objP61, iTween.Hash("x", squaresObj[(int)Squares.f1].position.x, "y", squaresObj[(int)Squares.f1].position.y, "z", squaresObj[(int)Squares.f1].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
+                    GameObject rook = squaresObj[(int)Squares.h1].GetChild(0).gameObject;
+                    iTween.MoveTo(rook, iTween.Hash("x", squaresObj[(int)Squares.f1].position.x, "y", squaresObj[(int)Squares.f1].position.y, "z", squaresObj[(int)Squares.f1].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
         
-                    objP61.transform.SetParent(squaresObj[(int)Squares.f1]);
-                }else if (GetPieceAt((Squares)56) == Piece.EMPTY) {
-                    GameObject objP59 = squaresObj[(int)Squares.a1].GetChild(0).gameObject;
-                    iTween.MoveTo(objP59, iTween.Hash("x", squaresObj[(int)Squares.d1].position.x, "y", squaresObj[(int)Squares.d1].position.y, "z", squaresObj[(int)Squares.d1].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
-                    objP59.transform.SetParent(squaresObj[(int)Squares.d1]);
+                    rook.transform.SetParent(squaresObj[(int)Squares.f1]);
+                }else if (GetPieceAt(Squares.a1) == Piece.EMPTY) {
+                    GameObject rook = squaresObj[(int)Squares.a1].GetChild(0).gameObject;
+                    iTween.MoveTo(rook, iTween.Hash("x", squaresObj[(int)Squares.d1].position.x, "y", squaresObj[(int)Squares.d1].position.y, "z", squaresObj[(int)Squares.d1].position.z, "time", 0.2f, "easetype", iTween.EaseType.easeInCirc));
+                    rook.transform.SetParent(squaresObj[(int)Squares.d1]);
                 }
             }
             
@@ -650,20 +650,19 @@ public class ChessMap3D : Engine
         // Indices 0 to 7 and 56 to 63 are the 8th-rank and 1st-rank squares. A queen, rook,
         // knight or bishop found there on arrival is treated as a promotion. The whole board is
         // rebuilt after 0.3 s, once the move animation (0.2 s) has finished.
-        if(to <= 7 || to == 56 || to == 57 || to == 58 || to == 59 || to == 60 
-        || to == 61 || to == 62 || to == 63){
+        if(to <= (int)Squares.h8 || to >= (int)Squares.a1){
             Debug.Log("computer play to:" + to);
-            Debug.Log("computer play to:" + from);
-            Debug.Log("computer piece at from:" + GetPieceAt((Squares)from));
-            Debug.Log("computer piece at to:" + GetPieceAt((Squares)to));
-            if (GetPieceAt((Squares)to) == Piece.BLACK_QUEEN 
-            || GetPieceAt((Squares)to) == Piece.BLACK_ROOK
-            || GetPieceAt((Squares)to) == Piece.BLACK_KNIGHT
-            || GetPieceAt((Squares)to) == Piece.BLACK_BISHOP
-            || GetPieceAt((Squares)to) == Piece.WHITE_QUEEN
-            || GetPieceAt((Squares)to) == Piece.WHITE_ROOK
-            || GetPieceAt((Squares)to) == Piece.WHITE_KNIGHT
-            || GetPieceAt((Squares)to) == Piece.WHITE_BISHOP){
+            Debug.Log("computer play from:" + from);
+            Debug.Log("computer piece at from:" + GetPieceAt(from));
+            Debug.Log("computer piece at to:" + GetPieceAt(to));
+            if (GetPieceAt(to) == Piece.BLACK_QUEEN 
+            || GetPieceAt(to) == Piece.BLACK_ROOK
+            || GetPieceAt(to) == Piece.BLACK_KNIGHT
+            || GetPieceAt(to) == Piece.BLACK_BISHOP
+            || GetPieceAt(to) == Piece.WHITE_QUEEN
+            || GetPieceAt(to) == Piece.WHITE_ROOK
+            || GetPieceAt(to) == Piece.WHITE_KNIGHT
+            || GetPieceAt(to) == Piece.WHITE_BISHOP){
                 Invoke("GetToPromo", 0.3f);
             }
         }
@@ -716,7 +715,7 @@ public class ChessMap3D : Engine
 	/// </summary>
 	public void Undo()
 	{
-        if (GameStage.gMode == GameStage.GMode.Easy)
+        if (GameStage.gMode == GameStage.GMode.SinglePlayer)
         {
             SinglePlayerManager.instance.OnShowMessageOnScreen(SinglePlayerManager.instance.winPanel, 0.2f, 0);
             SinglePlayerManager.instance.OnShowMessageOnScreen(SinglePlayerManager.instance.losePanel, 0.2f, 0);
@@ -741,11 +740,11 @@ public class ChessMap3D : Engine
         // This relies on exactly one object tagged "MSquare".
         if (Constants.isPreparingToMove == true)
         {
-            var pV1 = GameObject.FindGameObjectWithTag("MSquare");
-            pV1.tag = "Untagged";
+            var liftedSquare = GameObject.FindGameObjectWithTag("MSquare");
+            liftedSquare.tag = "Untagged";
             clickE.transform.position = new Vector3(80, 110, 80);
             Constants.isPreparingToMove = false;
-            pV1.GetComponent<PieceMover>().ReturnPiece();
+            liftedSquare.GetComponent<PieceMover>().ReturnPiece();
             dragingFrom = -1;
         }
 
@@ -754,7 +753,7 @@ public class ChessMap3D : Engine
         {
             if (movingCounter > 0)
             {
-                if (GameStage.gMode == GameStage.GMode.Easy)
+                if (GameStage.gMode == GameStage.GMode.SinglePlayer)
                 {
                     AnalyticsSingplePlayer.instance.OnTrackingEventUndo();
                 }
@@ -769,7 +768,7 @@ public class ChessMap3D : Engine
 
                 if (squareKillingIndexP1.Count > 0)
                 {
-                    int m_index1 = -1;
+                    int matchedP1 = -1;
                     // Every table model tagged with this move is destroyed, newest slot first.
                     // Remove then deletes only the first matching entry from the list. When
                     // nothing matched, it removes nothing.
@@ -777,27 +776,27 @@ public class ChessMap3D : Engine
                     {
                         if (index == movingCounter && counterPieceP1 != 0)
                         {
-                            m_index1 = index;
+                            matchedP1 = index;
                             counterPieceP1--;
                             Destroy(p1TablePiece[counterPieceP1].transform.GetChild(0).gameObject);
                         }
                     }
-                    squareKillingIndexP1.Remove(m_index1);
+                    squareKillingIndexP1.Remove(matchedP1);
                 }
 
                 if (squareKillingIndexP2.Count > 0)
                 {
-                    int m_index2 = -1;
+                    int matchedP2 = -1;
                     foreach (int index in squareKillingIndexP2)
                     {
                         if (index == movingCounter && counterPieceP2 != 0)
                         {
-                            m_index2 = index;
+                            matchedP2 = index;
                             counterPieceP2--;
                             Destroy(p2TablePiece[counterPieceP2].transform.GetChild(0).gameObject);
                         }
                     }
-                    squareKillingIndexP2.Remove(m_index2);
+                    squareKillingIndexP2.Remove(matchedP2);
                 }
             }
 
@@ -820,7 +819,7 @@ public class ChessMap3D : Engine
             // UndoMove.
             for (int a = 0; a < squaresObj.Length; a++)
             {
-                if (GetPieceAt((Squares)a) != Piece.EMPTY)
+                if (GetPieceAt(a) != Piece.EMPTY)
                 {
                     Destroy(squaresObj[a].GetChild(0).gameObject);
                 }
@@ -832,7 +831,7 @@ public class ChessMap3D : Engine
                 // As after a move, the side to move decides whose table the next capture joins.
                 MultiPlayerManager.instance.isPlayer1 = SideToPlay() == 1;
             }
-            if ((GameStage.gMode == GameStage.GMode.Easy) || (GameStage.gMode == GameStage.GMode.Puzzle))
+            if ((GameStage.gMode == GameStage.GMode.SinglePlayer) || (GameStage.gMode == GameStage.GMode.Puzzle))
             {
                 // undoCounter alternates between 1 and 0. The first call schedules the second half
                 // of the pair, and the second call resets it. The button is disabled for 1.5 s, so
@@ -889,12 +888,12 @@ public class ChessMap3D : Engine
             {
                 PuzzleManager.instance.moveCounter--;
             }
-            int v_moveP = GameStage.maxMove - PuzzleManager.instance.moveCounter;
-            if (v_moveP >= GameStage.maxMove)
+            int movesLeft = GameStage.maxMove - PuzzleManager.instance.moveCounter;
+            if (movesLeft >= GameStage.maxMove)
             {
-                v_moveP = GameStage.maxMove;
+                movesLeft = GameStage.maxMove;
             }
-            GameObject.Find("LbPuzzlesStatus").GetComponent<UILabel>().text = "White to move, mate in " + v_moveP.ToString()+ " move";
+            GameObject.Find("LbPuzzlesStatus").GetComponent<UILabel>().text = "White to move, mate in " + movesLeft.ToString()+ " move";
 
         }
         Undo();
@@ -922,7 +921,7 @@ public class ChessMap3D : Engine
         }
         for (int a = 0; a < squaresObj.Length; a++)
         {
-            if (GetPieceAt((Squares)a) != Piece.EMPTY)
+            if (GetPieceAt(a) != Piece.EMPTY)
             {
                 Destroy(squaresObj[a].GetChild(0).gameObject);
             }

@@ -2,7 +2,7 @@ using GameLib.Interfaces;
 using UnityEngine;
 
 public class GameStage : MonoBehaviour {
-	public enum GMode { SinglePlayer, TwoPlayer, Puzzle, Online, Easy = SinglePlayer };
+	public enum GMode { SinglePlayer, TwoPlayer, Puzzle, Online};
 	public enum GStage { GamePlay, GamePause, GamePromo, GameShop, GameWaitUser, GameOver, GameQuit };
 
 	public static GMode gMode = GMode.SinglePlayer;
