@@ -6,8 +6,6 @@ using Stores;
 
 public class GameController : MonoBehaviour {
 	public static GameController instance;
-	static System.Collections.Generic.Dictionary<string, int> ti;
-	static System.Collections.Generic.Dictionary<string, int> tj;
 
 	void Awake() { 
 		// Uncapped frame rate needs vSync off, or vSync would hold it to the display refresh. The
@@ -64,11 +62,11 @@ public class GameController : MonoBehaviour {
 					// only when both exist. The online scene is then reloaded after 0.6 s, giving
 					// the destroys time to finish before the new scene builds fresh ones.
 					try{
-						GameObject obj1 = GameObject.Find ("Appward");
-						GameObject obj2 = GameObject.Find ("WarpClient");
-						if(obj1!=null && obj2!=null){
-							Destroy(obj1);
-							Destroy(obj2);
+						GameObject appward = GameObject.Find ("Appward");
+						GameObject warpClient = GameObject.Find ("WarpClient");
+						if(appward!=null && warpClient!=null){
+							Destroy(appward);
+							Destroy(warpClient);
 						}
 					}catch(Exception){}
 					Invoke ("ReloadAllRoom", 0.6f);
@@ -152,19 +150,18 @@ public class GameController : MonoBehaviour {
 	public void OnBtnOnlinePlayPressed (){
 		if (InternetStatus ()) {
 			if (GameStage.bet <= PlayerPrefs.GetInt ("PlayerBank", 0)) {
-				GameObject objs = GameObject.Find ("Appward");
+				GameObject appward = GameObject.Find ("Appward");
 				// These components stay disabled until here, so connecting starts only after the
 				// coin check passes.
-				objs.GetComponent<appwarp> ().enabled = true;
-				objs.GetComponent<AssemblyCSharp.Listener> ().enabled = true;
+				appward.GetComponent<appwarp> ().enabled = true;
+				appward.GetComponent<AssemblyCSharp.Listener> ().enabled = true;
 			} else {
 				GameObject shop = GameObject.Find ("ShopPanel");
 				StansAssets.Animation.iTween.ScaleTo (shop, StansAssets.Animation.iTween.Hash ("x", 1, "y", 1, "ignoretimescale", true, "easetype", StansAssets.Animation.iTween.EaseType.easeInCubic, "delay", 0, "time", 0.4f));
 				OnBtnShopPressed ();
 			}
 		} else {
-			// Constructing the message is what shows it, so the variable is never read.
-			MobileNativeMessage messages = new MobileNativeMessage ("Internet Connection", "No Internet Connection!!!");
+			new MobileNativeMessage ("Internet Connection", "No Internet Connection!!!");
 		}
 	}
 
@@ -734,7 +731,7 @@ public class GameController : MonoBehaviour {
 			ChessOnlineManager.instance.SendPosition (ChessOnlineManager.instance.moveFrom, 
 				ChessOnlineManager.instance.moveTo, 1, 0, 0, 0);
 		}
-		bool res = ChessMap3D.instance.TryToPromo();
+		ChessMap3D.instance.TryToPromo();
 		Constants.isPause = false;
 		ChessMap3D.instance.GetToPromo ();
 		// Undo is re-enabled offline only. Online games never turn it back on here.
@@ -760,7 +757,7 @@ public class GameController : MonoBehaviour {
 			ChessOnlineManager.instance.SendPosition (ChessOnlineManager.instance.moveFrom, 
 				ChessOnlineManager.instance.moveTo, 0, 1, 0, 0);
 		}
-		bool res = ChessMap3D.instance.TryToPromo();
+		ChessMap3D.instance.TryToPromo();
 		Constants.isPause = false;
 		ChessMap3D.instance.GetToPromo ();
 		if (GameStage.gMode != GameStage.GMode.Online) {
@@ -784,7 +781,7 @@ public class GameController : MonoBehaviour {
 			ChessOnlineManager.instance.SendPosition (ChessOnlineManager.instance.moveFrom, 
 				ChessOnlineManager.instance.moveTo, 0, 0, 1, 0);
 		}
-		bool res = ChessMap3D.instance.TryToPromo();
+		ChessMap3D.instance.TryToPromo();
 		Constants.isPause = false;
 		ChessMap3D.instance.GetToPromo ();
 		if (GameStage.gMode != GameStage.GMode.Online) {
@@ -807,7 +804,7 @@ public class GameController : MonoBehaviour {
 			ChessOnlineManager.instance.SendPosition (ChessOnlineManager.instance.moveFrom, 
 				ChessOnlineManager.instance.moveTo, 0, 0, 0, 1);
 		}
-		bool res = ChessMap3D.instance.TryToPromo();
+		ChessMap3D.instance.TryToPromo();
 		Constants.isPause = false;
 		ChessMap3D.instance.GetToPromo ();
 		if (GameStage.gMode != GameStage.GMode.Online) {
