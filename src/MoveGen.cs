@@ -65,15 +65,14 @@ public static class MoveGen
     }
 
     /// <summary>
-    /// Same scheme as RookAttack, using the bishop masks, magics, shifts and tables. The parameter
-    /// is a square index from 0 to 63.
+    /// Same scheme as RookAttack, using the bishop masks, magics, shifts and tables.
     /// </summary>
-    public static ulong BishopAttack(int bit, ulong occupancy)
+    public static ulong BishopAttack(int sq, ulong occupancy)
     {
-        ulong move = occupancy & Magics.OccupancyMaskBishop[bit];
-        move *= Magics.MagicNumberBishop[bit];
-        move >>= Magics.MagicNumberShiftsBishop[bit];
-        return Magics.MagicMoveBishop[bit][move];
+        ulong move = occupancy & Magics.OccupancyMaskBishop[sq];
+        move *= Magics.MagicNumberBishop[sq];
+        move >>= Magics.MagicNumberShiftsBishop[sq];
+        return Magics.MagicMoveBishop[sq][move];
     }
 
     /// <summary>
@@ -140,7 +139,7 @@ public static class MoveGen
                     // move is built separately so it can be compared against the killers. A killer
                     // can only match a quiet move, because captures take the first branch below.
                     int move = (index | (toIndex << 6) | ((int)Pieces.WKnight << 12) | ((captured) << 16));
-                    moves[MoveCount].move = (index | (toIndex << 6) | ((int)Pieces.WKnight << 12) | ((captured) << 16));
+                    moves[MoveCount].move = move;
 
                     // Captures are tested before killers, so a capture always gets the 1000000
                     // band even if it equals a stored killer.
@@ -259,7 +258,7 @@ public static class MoveGen
                     int captured = pieces[toIndex];
 
                     int move = (index | (toIndex << 6) | ((int)Pieces.WQueen << 12) | ((captured) << 16));
-                    moves[MoveCount].move = (index | (toIndex << 6) | ((int)Pieces.WQueen << 12) | ((captured) << 16));
+                    moves[MoveCount].move = move;
 
                     if (captured != 0)
                     {
@@ -347,11 +346,10 @@ public static class MoveGen
                 }
 
                 //Long pawn move
-                ulong rank3 = SquareMasks.Rank3Mask;
                 // The double push reuses the filtered single-push bit, so it is only possible when
                 // the square in front is empty. Masking with rank 3 leaves only pawns that started
                 // on rank 2. An empty moveSet gives an empty longMoveSet.
-                ulong longMoveSet = ((moveSet & rank3) >> 8);
+                ulong longMoveSet = ((moveSet & SquareMasks.Rank3Mask) >> 8);
                 // The second square must be empty as well.
                 longMoveSet &= ~AllOcupancyBitboard;
 
@@ -702,10 +700,9 @@ public static class MoveGen
                 }
 
                 //Long pawn move
-                ulong rank6 = SquareMasks.Rank6Mask;
                 // Rank 6 is where a black pawn stands after one step from rank 7, so only pawns on
                 // their starting rank can make a double push.
-                ulong longMoveSet = (((moveSet) & rank6) << 8);
+                ulong longMoveSet = (((moveSet) & SquareMasks.Rank6Mask) << 8);
                 longMoveSet &= ~AllOcupancyBitboard;
 
                 if (longMoveSet != 0)
