@@ -8,24 +8,15 @@ public static class FEN
         public static string Default = "rnbqkbnr/pppppppp/8/8/8/8/PPPPPPPP/RNBQKBNR w KQkq - 0 1";
 
         /// <summary>
-        /// Castle-permission bits: K is 2, Q is 1, k is 8, q is 4. Both methods use this mapping,
-        /// so a round trip keeps the same letters.
-        /// </summary>
-        private const int WCA = 2;
-        private const int WCD = 1;
-        private const int BCA = 8;
-        private const int BCD = 4;
-
-        /// <summary>
         /// Only ORs bits in and writes the squares it places, so the board should start empty.
         /// Existing castle bits are kept too. The halfmove and fullmove fields are never read.
         /// </summary>
-        public static void BoardFromFen(this Board board, string FeN)
+        public static void BoardFromFen(this Board board, string fen)
         {
             int Square = 0;
             int i = 0;
             char p;
-            string[] splits = FeN.Split(' ');
+            string[] splits = fen.Split(' ');
 
             // Square 0 is the first placement character (a8 in standard FEN), counting along each
             // rank and then down. Every character adds one, so '/' steps back one and digit d adds
@@ -37,51 +28,51 @@ public static class FEN
                 {
                     case 'p':
                         board.BPawn |= Ops.Pow2[Square];
-                        board.pieces[Square] = (int)Pieces.BlackPawn;
+                        board.pieces[Square] = (int)Pieces.BPawn;
                         break;
                     case 'n':
                         board.BKnight |= Ops.Pow2[Square];
-                        board.pieces[Square] = (int)Pieces.BlackKnight;
+                        board.pieces[Square] = (int)Pieces.BKnight;
                         break;
                     case 'b':
                         board.BBishop |= Ops.Pow2[Square];
-                        board.pieces[Square] = (int)Pieces.BlackBishop;
+                        board.pieces[Square] = (int)Pieces.BBishop;
                         break;
                     case 'r':
                         board.BRook |= Ops.Pow2[Square];
-                        board.pieces[Square] = (int)Pieces.BlackRook;
+                        board.pieces[Square] = (int)Pieces.BRook;
                         break;
                     case 'q':
                         board.BQueen |= Ops.Pow2[Square];
-                        board.pieces[Square] = (int)Pieces.BlackQueen;
+                        board.pieces[Square] = (int)Pieces.BQueen;
                         break;
                     case 'k':
                         board.BKing |= Ops.Pow2[Square];
-                        board.pieces[Square] = (int)Pieces.BlackKing;
+                        board.pieces[Square] = (int)Pieces.BKing;
                         break;
                     case 'P':
                         board.WPawn |= Ops.Pow2[Square];
-                        board.pieces[Square] = (int)Pieces.WhitePawn;
+                        board.pieces[Square] = (int)Pieces.WPawn;
                         break;
                     case 'N':
                         board.WKnight |= Ops.Pow2[Square];
-                        board.pieces[Square] = (int)Pieces.WhiteKnight;
+                        board.pieces[Square] = (int)Pieces.WKnight;
                         break;
                     case 'B':
                         board.WBishop |= Ops.Pow2[Square];
-                        board.pieces[Square] = (int)Pieces.WhiteBishop;
+                        board.pieces[Square] = (int)Pieces.WBishop;
                         break;
                     case 'R':
                         board.WRook |= Ops.Pow2[Square];
-                        board.pieces[Square] = (int)Pieces.WhiteRook;
+                        board.pieces[Square] = (int)Pieces.WRook;
                         break;
                     case 'Q':
                         board.WQueen |= Ops.Pow2[Square];
-                        board.pieces[Square] = (int)Pieces.WhiteQueen;
+                        board.pieces[Square] = (int)Pieces.WQueen;
                         break;
                     case 'K':
                         board.WKing |= Ops.Pow2[Square];
-                        board.pieces[Square] = (int)Pieces.WhiteKing;
+                        board.pieces[Square] = (int)Pieces.WKing;
                         break;
                     case '/':
                         Square--;
@@ -124,10 +115,10 @@ public static class FEN
             }
             if (splits.Length > 2)
             {
-                if (splits[2].Contains("K")) board.CastlePermission |= WCA;
-                if (splits[2].Contains("Q")) board.CastlePermission |= WCD;
-                if (splits[2].Contains("k")) board.CastlePermission |= BCA;
-                if (splits[2].Contains("q")) board.CastlePermission |= BCD;
+                if (splits[2].Contains("K")) board.CastlePermission |= (int)CastlePermissions.WKINGSIDE;
+                if (splits[2].Contains("Q")) board.CastlePermission |= (int)CastlePermissions.WQUEENSIDE;
+                if (splits[2].Contains("k")) board.CastlePermission |= (int)CastlePermissions.BKINGSIDE;
+                if (splits[2].Contains("q")) board.CastlePermission |= (int)CastlePermissions.BQUEENSIDE;
             }
             board.EnPassantSq = Squares.None;
             // '-' and other one-character fields are skipped, so the square stays None.
@@ -180,11 +171,11 @@ public static class FEN
             // Indexed by SideToPlay, so Black must be 0 and White 1.
             char[] side = { 'b', 'w' };
             fen += " " + side[board.SideToPlay] + " ";
-            if ((board.CastlePermission & WCA) != 0) fen += "K";
-            if ((board.CastlePermission & WCD) != 0) fen += "Q";
-            if ((board.CastlePermission & BCA) != 0) fen += "k";
-            if ((board.CastlePermission & BCD) != 0) fen += "q";
-            if ((board.CastlePermission & (WCA | WCD | BCA | BCD)) == 0) fen += "-";
+            if ((board.CastlePermission & (int)CastlePermissions.WKINGSIDE) != 0) fen += "K";
+            if ((board.CastlePermission & (int)CastlePermissions.WQUEENSIDE) != 0) fen += "Q";
+            if ((board.CastlePermission & (int)CastlePermissions.BKINGSIDE) != 0) fen += "k";
+            if ((board.CastlePermission & (int)CastlePermissions.BQUEENSIDE) != 0) fen += "q";
+            if (board.CastlePermission == 0) fen += "-";
             if(board.EnPassantSq != Squares.None)
                 fen += " " + board.EnPassantSq.ToString().ToLower();
             else fen +=" - ";

@@ -1,15 +1,10 @@
 /// <summary>
-/// Piece codes as the board stores them: 1-6 white, 7-12 black. Each has a full name (FEN) and a
-/// short alias (MoveGen) with the same value.
+/// Piece codes as the board stores them: 1-6 white, 7-12 black.
 /// </summary>
 public enum Pieces
 {
-    WhitePawn = 1, WhiteKnight, WhiteBishop, WhiteRook, WhiteQueen, WhiteKing,
-    BlackPawn, BlackKnight, BlackBishop, BlackRook, BlackQueen, BlackKing,
-    WPawn = WhitePawn, WKnight = WhiteKnight, WBishop = WhiteBishop,
-    WRook = WhiteRook, WQueen = WhiteQueen, WKing = WhiteKing,
-    BPawn = BlackPawn, BKnight = BlackKnight, BBishop = BlackBishop,
-    BRook = BlackRook, BQueen = BlackQueen, BKing = BlackKing
+    WPawn = 1, WKnight, WBishop, WRook, WQueen, WKing,
+    BPawn, BKnight, BBishop, BRook, BQueen, BKing
 }
 
 /// <summary>
