@@ -7,8 +7,7 @@ public class InitFirstTime : MonoBehaviour {
 		// PlayerPrefs keep it.
 		if (PlayerPrefs.GetInt("FirstTime", 0) == 0) {
 			PlayerPrefs.SetInt("PlayerBank", 5000);
-			string random =  generateID();
-			PlayerPrefs.SetString("UserName",random);
+			PlayerPrefs.SetString("UserName",generateID());
 			PlayerPrefs.SetInt("FirstTime", 1);
 		}
 

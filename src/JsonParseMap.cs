@@ -22,8 +22,8 @@ public class JsonParseMap : MonoBehaviour {
     }
     void Start () 
 	{
-		TextAsset g = (TextAsset)Resources.Load("Data/ChessMap");
-		mMap = g.text;
+		TextAsset mapAsset = (TextAsset)Resources.Load("Data/ChessMap");
+		mMap = mapAsset.text;
 		
 		mList = JsonConvert.DeserializeObject<Dictionary<string, ChessPuzzleData>>(mMap);
 		GameObject.Find("Grid").GetComponent<UIGrid>().sorting = UIGrid.Sorting.Custom;

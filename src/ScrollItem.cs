@@ -4,8 +4,8 @@ public class ScrollItem : MonoBehaviour {
 	[HideInInspector]
 	public int maxMove, rating;
 	public UILabel lbIndex, lbMove;
-	public UnityEngine.GameObject lbStatusInComplete;
-	public UnityEngine.GameObject lbStatusSolved;
+	public GameObject lbStatusInComplete;
+	public GameObject lbStatusSolved;
 	public UI2DSprite[] starRating;
 	[HideInInspector]
 	public string fen = string.Empty;
